@@ -1,0 +1,10 @@
+public enum FBAppRequestActionType
+{
+	/// <summary>
+	/// Send is 0, so an unset value means Send, not Undefined.
+	/// </summary>
+	Send, 
+	AskFor, 
+	Turn, 
+	Undefined
+}

@@ -1,0 +1,9 @@
+public static class IntExtensions
+{
+    /** Converts this int into a float, with 3dp precision */
+    public static float ToClientFloat(this int i)
+    {
+        // Inverse of ToServerInt. Example: 1235 becomes 1.235.
+        return ((float)i) / 1000.0f;
+    }
+}

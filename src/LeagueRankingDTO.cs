@@ -1,0 +1,56 @@
+using System;
+using com.obvovan.gem.unity;
+using com.obvovan.gem;
+using com.obvovan.microgolfmulti.server.@event.dto;
+using com.obvovan.gem.util;
+using Newtonsoft.Json;
+using Ionic.Zlib;
+using ObvoVan.Gem;
+using ObvoVan;
+using com.obvovan.gem.exception;
+using ObvoVan.Unity;
+
+//This class was generated automatically, please DO NOT change any code here
+//as this code will be deleted on next code generation
+//Created on 08/02/2016  10:00:52
+
+
+public class LeagueRankingDTO : CDTOBase
+{
+
+
+		/// Field name: isCurrentRanking
+		/// Field type: Boolean
+		/// Type description: 
+		/// Field description: 
+		public Boolean IsCurrentRanking = true;
+
+
+	
+
+
+
+	#region Constructors
+	/// <summary>
+	/// IsCurrentRanking defaults to true.
+	/// </summary>
+	public LeagueRankingDTO() : base()
+	{
+		this.ServerClassName = "com.obvovan.microgolfmulti.server.event.ranking.dto.LeagueRankingDTO";
+	}
+
+
+		
+		#endregion
+
+
+
+
+
+		
+		#region Methods
+
+		#endregion
+
+
+	}

@@ -1,0 +1,61 @@
+using System;
+using com.obvovan.gem.unity;
+using com.obvovan.gem;
+using com.obvovan.microgolfmulti.server.@event.dto;
+using com.obvovan.gem.util;
+using Newtonsoft.Json;
+using Ionic.Zlib;
+using ObvoVan.Gem;
+using ObvoVan;
+using com.obvovan.gem.exception;
+using ObvoVan.Unity;
+
+//This class was generated automatically, please DO NOT change any code here
+//as this code will be deleted on next code generation
+//Created on 08/02/2016  10:00:54
+
+
+public class RespondToInvitationGameDTO : CDTOBase
+{
+
+
+		/// Field name: gameKey
+		/// Field type: Token
+		/// Type description: 
+		/// Field description: 
+		public string GameKey;
+	/// Field name: hasAccepted
+		/// Field type: Boolean
+		/// Type description: 
+		/// Field description: 
+		public Boolean HasAccepted;
+
+
+	
+
+
+
+	#region Constructors
+	/// <summary>
+	/// Carries the answer to a game invitation.
+	/// </summary>
+	public RespondToInvitationGameDTO() : base()
+	{
+		this.ServerClassName = "com.obvovan.microgolfmulti.server.event.game.dto.RespondToInvitationGameDTO";
+	}
+
+
+		
+		#endregion
+
+
+
+
+
+		
+		#region Methods
+
+		#endregion
+
+
+	}

@@ -1,0 +1,79 @@
+using System;
+using com.obvovan.gem.unity;
+using com.obvovan.gem;
+using com.obvovan.microgolfmulti.server.@event.dto;
+using com.obvovan.gem.util;
+using Newtonsoft.Json;
+using Ionic.Zlib;
+using ObvoVan.Gem;
+using ObvoVan;
+using com.obvovan.gem.exception;
+using ObvoVan.Unity;
+
+//This class was generated automatically, please DO NOT change any code here
+//as this code will be deleted on next code generation
+//Created on 08/02/2016  10:00:54
+
+
+public class ResyncGameDTO : CDTOBase
+{
+
+
+		/// Field name: gameKey
+		/// Field type: Token
+		/// Type description: 
+		/// Field description: 
+		public string GameKey;
+	/// Field name: forPlayerKey
+		/// Field type: Token
+		/// Type description: 
+		/// Field description: 
+		public string ForPlayerKey;
+	/// Field name: gameResync
+		/// Field type: GameResync
+		/// Type description: 
+		/// Field description: 
+		public GameResync GameResync;
+
+
+	
+
+
+
+	#region Constructors
+	public ResyncGameDTO() : base()
+	{
+		this.ServerClassName = "com.obvovan.microgolfmulti.server.event.game.resync.dto.ResyncGameDTO";
+	}
+
+
+		
+		#endregion
+
+
+
+
+
+		
+		#region Methods
+
+		/// <summary>
+		/// GameResync is destroyed before the reference is dropped, so nested data it holds is
+		/// released too.
+		/// </summary>
+		public override void Destroy()
+		{
+		    base.Destroy();
+
+    		if (this.GameResync != null)
+    		    this.GameResync.Destroy();
+    		this.GameResync = null;
+	// armadillo: available for customization
+	    // called when destroying objects    
+		}
+
+
+	#endregion
+
+
+	}

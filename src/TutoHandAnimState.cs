@@ -1,0 +1,21 @@
+using UnityEngine;
+
+public enum TutoHandAnimState
+{
+	NONE = 0,
+	FADE_IN, 
+	WAIT_1, 
+	PRESS, 
+	WAIT_2, 
+	MOVE_POWER, 
+	MOVE_AIM_1, 
+	MOVE_AIM_2, 
+	WAIT_3, 
+	RELEASE, 
+	WAIT_4, 
+	FADE_OUT, 
+	/// <summary>
+	/// TOTAL is 12 and counts NONE, so the animation steps run from 1 to 11.
+	/// </summary>
+	TOTAL
+}
