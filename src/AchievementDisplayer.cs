@@ -1,6 +1,6 @@
 using System;
 
-using ObvoVan.Gem;
+using static ObvoVan.Gem;
 
 using UnityEngine;
 using UnityEngine.UI;

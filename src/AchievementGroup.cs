@@ -1,5 +1,5 @@
 using System;
-using ObvoVan.Gem;
+using static ObvoVan.Gem;
 
 /// <summary>
 /// Pairs a static achievement definition with the player's progress, which may be null before any

@@ -28,5 +28,11 @@ public enum AchievementType
 	GET_LEVEL = 12, 
 	UNLOCK_COURSE = 13, 
 	// <------------- LEAVE THIS ONE LAST!
-	TOTAL = 14
+	TOTAL = 14, 
+	/// <summary>
+	/// Ratio achievements, shown as a percentage (GameAchievement); outside 0 to 13, so no current
+	/// server type is one and IsValid() rejects them.
+	/// </summary>
+	REDEEM_RATIO_IN_LEAGUES = 15, 
+	REDEEM_RATIO_AS_LEADER = 16
 }

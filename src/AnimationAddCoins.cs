@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using ObvoVan.Gem;
+using static ObvoVan.Gem;
 
 public class AnimationAddCoins : MonoBehaviour
 {

@@ -1,6 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
-using ObvoVan.Gem;
+using static ObvoVan.Gem;
 
 /// <summary>
 /// Popup telling the player the app version is out of date; it cannot be skipped and its button

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 using ObvoVan;
-using ObvoVan.Gem;
+using static ObvoVan.Gem;
 
 /// <summary>
 /// Sort order from CompareTo: fewer shots first, and on equal shots the owner-presence rule
@@ -485,7 +485,7 @@ public class Ball : MonoBehaviour, IComparable
 			uiGame.PlayPositionBallFX((Vector3)localPosition);
 		}
 
-		SoundManager.PlaySound(Main.instance.MainSounds.PLACE_BALL_STARTING_ZONE, 1.0f);
+		Gem.SoundManager.PlaySound(Main.instance.MainSounds.PLACE_BALL_STARTING_ZONE, 1.0f);
 
 		// Also set the starting position of this ball - we might potentially want to play/verify putting in a hole a few turns later
 		StartPosition = (Vector3)localPosition;
@@ -569,13 +569,13 @@ public class Ball : MonoBehaviour, IComparable
 				// player.
 				if (tieBreak == null)
 				{
-					SoundManager.PlaySound(Main.instance.MainSounds.SOUND_IS_PUTTED, 1.0f);
+					Gem.SoundManager.PlaySound(Main.instance.MainSounds.SOUND_IS_PUTTED, 1.0f);
 				}
 
 				// The main player gets a bit of applause for putting
 				if (Owner != null && Owner.IsMainPlayer)
 				{
-					SoundManager.PlaySound(Main.instance.MainSounds.SOUND_APPLAUSE, 1.0f);
+					Gem.SoundManager.PlaySound(Main.instance.MainSounds.SOUND_APPLAUSE, 1.0f);
 
 					GameUIController uiGame = Main.instance.CurrUIController as GameUIController;
 					// Assumes the current UI is a GameUIController; any other UI makes uiGame null

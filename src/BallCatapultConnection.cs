@@ -1,7 +1,6 @@
 using System;
 using ObvoVan;
 using UnityEngine;
-using welbelix;
 
 /*
  * Manages the communication regarding ball graphics with the catapult server

@@ -1,6 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
-using ObvoVan.Gem;
+using static ObvoVan.Gem;
 
 public class BtnBall : MonoBehaviour
 {

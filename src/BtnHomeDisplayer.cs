@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using ObvoVan;
-using ObvoVan.Gem;
+using static ObvoVan.Gem;
 
 /// <summary>
 /// Home menu button that slides its BG in from off-screen and fades in, then reports clicks by its

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using ObvoVan.Gem;
+using static ObvoVan.Gem;
 
 /// <summary>
 /// Home button showing the player's league number, or nothing when the league key is unknown.

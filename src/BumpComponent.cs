@@ -1,6 +1,6 @@
 using UnityEngine;
 using ObvoVan;
-using ObvoVan.Gem;
+using static ObvoVan.Gem;
 
 public class BumpComponent : MonoBehaviour
 {

@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using ObvoVan;
-using ObvoVan.Gem;
+using static ObvoVan.Gem;
 
 public class ButtonPulse : TintFlashImage
 {

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using ObvoVan;
-using ObvoVan.Connect;
 
 
 public class CatapultConnection

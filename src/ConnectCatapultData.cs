@@ -1,4 +1,4 @@
-using ObvoVan.Gem;
+using static ObvoVan.Gem;
 
 /// <summary>
 /// Connect catapult data.

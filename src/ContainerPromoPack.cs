@@ -1,7 +1,8 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using ObvoVan.Gem;
+using static ObvoVan.Gem;
+using ObvoVan;
 
 /// <summary>
 /// Promo pack notification with an optional discount and a countdown that hides the pack when time
@@ -149,7 +150,7 @@ public class ContainerPromoPack : NotificationDisplayer {
     #region Private Methods
 
     private void _clicPromo() {
-        SoundManager.PlaySound(Main.instance.MainSounds.SOUND_CLICK, 1f);
+        Gem.SoundManager.PlaySound(Main.instance.MainSounds.SOUND_CLICK, 1f);
         _onDispatchClickSignal();
     }
 

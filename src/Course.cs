@@ -1,12 +1,9 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using com.obvovan.microgolfmulti.server.enums;
-using ObvoVan.Gem;
+using static ObvoVan.Gem;
 using ObvoVan;
 
-using com.obvovan.gem.enums;
-using com.obvovan.gem.dto;
 
 /**
  * Represents a course that has as reference a full game table view
@@ -21,9 +18,9 @@ public class Course : CEntity, IComparable
 		/// The display name is checked too, so a course is a tutorial or training course by name
 		/// even if its type is different.
 		/// </summary>
-		public bool IsTutorial => this.Type == (Int32)GameType.Tutorial || this.DisplayName == "Tutorial";
+		public bool IsTutorial => this.Type == (Int32)GameType.TUTORIAL || this.DisplayName == "Tutorial";
 
-        public bool IsTraining => this.Type == (Int32)GameType.Training || this.DisplayName == "Training";
+        public bool IsTraining => this.Type == (Int32)GameType.TRAINING || this.DisplayName == "Training";
 
     public bool CanBeChosen => ((GameType)this.Type).CanBeChosen();
 
@@ -60,11 +57,11 @@ public class Course : CEntity, IComparable
 			return -1;
 		}
 
-		if (EntryFeeType == (int)MoneyType.PrimaryMoney && dto.EntryFeeType == (int)MoneyType.SecondaryMoney)
+		if (EntryFeeType == (int)MoneyType.PRIMARY && dto.EntryFeeType == (int)MoneyType.SECONDARY)
 		{
 			return -1;
 		}
-		else if (EntryFeeType == (int)MoneyType.SecondaryMoney && dto.EntryFeeType == (int)MoneyType.PrimaryMoney)
+		else if (EntryFeeType == (int)MoneyType.SECONDARY && dto.EntryFeeType == (int)MoneyType.PRIMARY)
 		{
 			return 1;
 		}
@@ -87,7 +84,7 @@ public class Course : CEntity, IComparable
 	{
 	    string display = null;
 
-	    if (this.Type == (Int32)GameType.Training)
+	    if (this.Type == (Int32)GameType.TRAINING)
 	    {
 	        display = Localise.Get(LocaliseConstants.HOME_TRAINING);
 	    }

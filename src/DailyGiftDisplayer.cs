@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using ObvoVan;
-using ObvoVan.Gem;
+using static ObvoVan.Gem;
 
 /// <summary>
 /// Gift button that raises SignalOnGetDailyGift on click and, when given the bonus, shrinks away
@@ -71,7 +71,7 @@ public class DailyGiftDisplayer : MonoBehaviour {
 
     private void _onClick() {
 
-        SoundManager.PlaySound(Main.instance.MainSounds.SOUND_CLICK, 1f);
+        Gem.SoundManager.PlaySound(Main.instance.MainSounds.SOUND_CLICK, 1f);
         if (SignalOnGetDailyGift != null) {
             SignalOnGetDailyGift();
         }

@@ -16,5 +16,9 @@ public enum EndGameReason
 	DROPPED_CONNECTION, 
 	FAILED_TO_REJOIN, 
 	TIE_BREAK, 
-	TOTAL
+	TOTAL, 
+	/// <summary>
+	/// No reason given (StateEndGame); past TOTAL, so IsValid() rejects it.
+	/// </summary>
+	INVALID
 }

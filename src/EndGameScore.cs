@@ -65,7 +65,7 @@ public class EndGameScore : InGameMsgBase
     }
 
     //------------------------------------------------------
-    public override void Show(float waitTime, bool canBeSkipped)
+    public override void Show(float waitTime, bool canBeSkipped = true)
     {
         base.Show(waitTime, canBeSkipped);
 

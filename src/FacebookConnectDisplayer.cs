@@ -1,6 +1,6 @@
 using UnityEngine;
 
-using ObvoVan.Gem;
+using static ObvoVan.Gem;
 using UnityEngine.UI;
 
 public class FacebookConnectDisplayer : MonoBehaviour

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using ObvoVan;
-using ObvoVan.Connect;
 
 /// <summary>
 /// Relays friend list replies and server-pushed friend additions to subscribers.

@@ -1,5 +1,5 @@
 using UnityEngine;
-using ObvoVan.Gem;
+using static ObvoVan.Gem;
 using UnityEngine.UI;
 
 public class FriendInviteDisplayer : MonoBehaviour 

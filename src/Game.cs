@@ -85,7 +85,7 @@ public class Game : CEntity
         Game game = new Game();
         game.Key       = type + "Game";
         game.Type      = (int)type;
-        game.StateType = (int)GameStateType.PREGAME;
+        game.StateType = (int)GameStateType.PRE_GAME;
         game.CourseKey = course.Key;
         game.AddPlayer(player, 0);
 
@@ -682,10 +682,10 @@ public class Game : CEntity
 
         // A join always puts the game back into pre-game; this runs before SignalOnPlayerJoined so
         // listeners see PREGAME.
-        if (this.StateType != (int)GameStateType.PREGAME)
+        if (this.StateType != (int)GameStateType.PRE_GAME)
         {
             Debug.LogWarning("[Game] Player " + player + " has just joined the game " + this + ", but we're in state " + this.StateType + " - forcing to PRE_GAME");
-            this.StateType = (int)GameStateType.PREGAME;
+            this.StateType = (int)GameStateType.PRE_GAME;
         }
 
         if (SignalOnPlayerJoined != null)
@@ -715,7 +715,7 @@ public class Game : CEntity
         int oldPlayerIndex = GetPlayerIndex(player);
         // Outside pre-game, or in an invitation game, the leaving player keeps their slot so
         // indices of everyone else stay stable mid-match.
-        bool isGameToContinue = newClientState != GameStateType.PREGAME || this.IsInvitationGame;
+        bool isGameToContinue = newClientState != GameStateType.PRE_GAME || this.IsInvitationGame;
         if (isGameToContinue)
         {
             // If the game is to continue, keep the player in the Players list, but keep track of him leaving
@@ -806,7 +806,7 @@ public class Game : CEntity
         }
 
         // Quick hack if some player left during the game's creation, leaving us hanging
-        if (Gem.Scene.CurrSceneName == "Game" && this.StateType == (int)GameStateType.PREGAME && Gem.FSM.CurrState.Name != "PreGame" && !CanLeaveGame)
+        if (Gem.Scene.CurrSceneName == "Game" && this.StateType == (int)GameStateType.PRE_GAME && Gem.FSM.CurrState.Name != "PreGame" && !CanLeaveGame)
         {
             if (Gem.FSM.NextState == null || Gem.FSM.NextState.Name != "PreGame")
             {

@@ -469,7 +469,7 @@ public class GameCatapultConnection
 			dto.Attachment = null;
 		} else {
 			CError error = dto.Error;
-			if(error != null && error.Type == CErrorType.MAINTENANCE) {
+			if(error != null && error.TypeEnum == CErrorType.MAINTENANCE) {
 				Debug.LogWarning("[GameCatapultConnection] When looking for a game, we got a server under maintenance signal, so triggering a disconnect");
 				// remove the callback because it will be reused later
 				SignalOnFindOrCreateGame = null;
@@ -899,7 +899,7 @@ public class GameCatapultConnection
 		// quit the game if there's nothing to resync with, or if it's our resync call (CLIENT_ROLLBACK)
 		if(!dto.Validate<ResyncGameDTO>(true, true) || dto.Origin == Main.instance.Player.Key) {
 			// if it's just that the player we sent the resync request to isn't present anymore, keep going you know
-			if(dto.Error == null || dto.Error.Type != CErrorType.GAME_RESYNCED_NO_OTHER_PLAYER_PRESENT) {
+			if(dto.Error == null || dto.Error.TypeEnum != CErrorType.GAME_RESYNCED_NO_OTHER_PLAYER_PRESENT) {
 				Debug.LogError("[GameCatapultConnection] Got the ResyncGame event, but there was a problem, or we sent the original event - quitting the game");
 				_quitGame();
 			} else {

@@ -5,7 +5,7 @@ using System.Collections;
 using System.Collections.Generic;
 
 using ObvoVan;
-using ObvoVan.Gem;
+using static ObvoVan.Gem;
 
 public class GameUIController : UIControllerBase
 { 
@@ -654,7 +654,7 @@ public class GameUIController : UIControllerBase
         // The chat sound only plays for the opponent's messages.
         if (!psd.Player.IsMainPlayer)
         {
-            SoundManager.PlaySound(Main.instance.MainSounds.SOUND_CHAT_MSG, 1);
+            Gem.SoundManager.PlaySound(Main.instance.MainSounds.SOUND_CHAT_MSG, 1);
         }
     }
 
@@ -726,7 +726,7 @@ public class GameUIController : UIControllerBase
         
     private void _onClickOnMenu()
     {
-        SoundManager.PlaySound(Main.instance.MainSounds.SOUND_CLICK, 1);
+        Gem.SoundManager.PlaySound(Main.instance.MainSounds.SOUND_CLICK, 1);
 
         // Opening the menu closes the chat if it is open, so only one panel shows. BgTop is raised
         // while a panel opens and sent back behind when it closes.
@@ -747,7 +747,7 @@ public class GameUIController : UIControllerBase
 
     private void _onClickOnChat()
     { 
-        SoundManager.PlaySound(Main.instance.MainSounds.SOUND_CLICK, 1);
+        Gem.SoundManager.PlaySound(Main.instance.MainSounds.SOUND_CLICK, 1);
 
         // Mirrors _onClickOnMenu. Opening chat closes the menu.
         if (!Chat.IsVisible)

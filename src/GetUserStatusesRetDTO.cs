@@ -1,15 +1,9 @@
 using System;
 using System.Collections.Generic;
-using com.obvovan.gem.unity;
-using com.obvovan.gem;
-using com.obvovan.microgolfmulti.server.@event.dto;
-using com.obvovan.gem.util;
 using Newtonsoft.Json;
 using Ionic.Zlib;
-using ObvoVan.Gem;
+using static ObvoVan.Gem;
 using ObvoVan;
-using com.obvovan.gem.exception;
-using ObvoVan.Unity;
 
 //This class was generated automatically, please DO NOT change any code here
 //as this code will be deleted on next code generation

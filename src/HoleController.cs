@@ -2,8 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
 
-using ObvoVan.Gem.FSMs;
-using ObvoVan.Gem;
+using static ObvoVan.Gem;
 
 
 /// <summary>

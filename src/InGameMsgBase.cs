@@ -104,7 +104,7 @@ public class InGameMsgBase : MonoBehaviour
 	}
 
 	//------------------------------------------------------
-	public virtual void ShowAndAutoHide(float waitTime, bool canBeSkipped)
+	public virtual void ShowAndAutoHide(float waitTime, bool canBeSkipped = true)
 	{
 		Show(waitTime, canBeSkipped);
 		// Set after Show because Show clears it.

@@ -56,14 +56,14 @@ public class InGameProduct : CEntity, IComparable
             if (m_ballValue == -1)
             {
                 // If we aren't in power or accuracy, we don't have one
-                if (Type != (int)InGameProductType.POWER_BOOSTER && Type != (int)InGameProductType.ACCURACY_BOOSTER)
+                if (Type != (int)InGameProductType.BALL_POWER && Type != (int)InGameProductType.BALL_PRECISION)
                 {
                     m_ballValue = 0;
                     return m_ballValue;
                 }
 
                 // Get our type first
-                string key = (Type == (int)InGameProductType.POWER_BOOSTER) ? M_PREFIX_KEY_POWER : M_PREFIX_KEY_PRECISION;
+                string key = (Type == (int)InGameProductType.BALL_POWER) ? M_PREFIX_KEY_POWER : M_PREFIX_KEY_PRECISION;
 
                 // Find the stub
                 int indexPower = Key.IndexOf(key);

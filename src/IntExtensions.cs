@@ -6,4 +6,10 @@ public static class IntExtensions
         // Inverse of ToServerInt. Example: 1235 becomes 1.235.
         return ((float)i) / 1000.0f;
     }
+
+    /** Two digits at least, as a time shows it: 5 gives "05", 12 gives "12" */
+    public static string GetTimeNumberFormat(this int i)
+    {
+        return i.ToString("00");
+    }
 }

@@ -14,7 +14,7 @@ public class League : CEntity
     public int MinLevel;
     public int MaxLevel = -1;       /** -1 == no maximum level */
     public List<int> TopGiftSteps;
-    public int GiftMoneyType = (int)MoneyType.SOFT;
+    public int GiftMoneyType = (int)MoneyType.PRIMARY;
 
     /** Constructor */
     public League()

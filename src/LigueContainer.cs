@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using UnityEngine.UI;
-using ObvoVan.Gem;
+using static ObvoVan.Gem;
 
 /// <summary>
 /// Shows the player's current or previous league, its name and the first top reward amount, and
@@ -101,7 +101,7 @@ public class LigueContainer : MonoBehaviour {
         TxtLigueName.gameObject.SetActive(txtName != null);
 
         if(currentLeague.TopGiftSteps != null && currentLeague.TopGiftSteps.Count > 0) {
-            IcnPrimaryMoney.SetActive(currentLeague.GiftMoneyType == MoneyType.PRIMARY);
+            IcnPrimaryMoney.SetActive(currentLeague.GiftMoneyType == (int)MoneyType.PRIMARY);
             // The secondary icon is shown exactly when the primary one is not, so a gift type
             // other than PRIMARY shows the secondary icon.
             IcnSecondaryMoney.SetActive(!IcnPrimaryMoney.activeSelf);

@@ -1,6 +1,6 @@
 using System.Xml.Serialization;
 
-using ObvoVan.Gem;
+using static ObvoVan.Gem;
 
 
 /// <summary>

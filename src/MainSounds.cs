@@ -1,6 +1,6 @@
 using UnityEngine;
 
-using ObvoVan.Gem;
+using static ObvoVan.Gem;
 
 public class MainSounds : MonoBehaviour 
 {	

@@ -1,4 +1,3 @@
-using welbelix;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

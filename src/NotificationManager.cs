@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
 using ObvoVan;
-using ObvoVan.Gem;
+using static ObvoVan.Gem;
 using UnionAssets.FLE;
 
 public class NotificationManager

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using ObvoVan;
-using ObvoVan.Gem;
+using static ObvoVan.Gem;
 using UnityEngine;
 
 /// <summary>

@@ -1,5 +1,5 @@
 using UnityEngine;
-using ObvoVan.Gem;
+using static ObvoVan.Gem;
 
 public class PlayerColliderController : MonoBehaviour {
 

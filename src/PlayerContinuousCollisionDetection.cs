@@ -1,5 +1,5 @@
 using UnityEngine;
-using ObvoVan.Gem;
+using static ObvoVan.Gem;
 
 /// <summary>
 /// Utility behaviour to implement Continuous Collision Detection (CCD) between the bounding circle of its agent ball collidier

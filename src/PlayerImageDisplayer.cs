@@ -1,5 +1,5 @@
 #region
-using ObvoVan.Gem;
+using static ObvoVan.Gem;
 using UnityEngine;
 using UnityEngine.UI;
 #endregion

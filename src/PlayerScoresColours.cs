@@ -1,6 +1,6 @@
 #region
 using UnityEngine;
-using ObvoVan.Gem;
+using static ObvoVan.Gem;
 #endregion
 /// <summary>
 /// Colour set for one player's score and background UI. Subclasses fill in COLOR_BACKGROUND,

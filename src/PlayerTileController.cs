@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
 
-using ObvoVan.Gem;
+using static ObvoVan.Gem;
 
 /// <summary>
 /// Reads the tile under the ball each physics step and applies that floor's drag, accelerator force

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using ObvoVan;
 using UnityEngine.UI;
-using ValtaFen;
 
 /// <summary>
 /// Shows one player's running total and a per-turn countdown bar, and flashes the tint once the

@@ -3,7 +3,7 @@ using UnityEngine.UI;
 using System;
 using System.Collections.Generic;
 using ObvoVan;
-using ObvoVan.Gem;
+using static ObvoVan.Gem;
 
 /// <summary>
 /// Popup for a timed promotion pack: fills its texts from a NotifyNewPromotionDTO, counts the
@@ -199,12 +199,12 @@ public class PopupPromoPack : GamePopup {
     }
 
     private void _closePopup() {
-        SoundManager.PlaySound(Main.instance.MainSounds.SOUND_CLICK, 1);
+        Gem.SoundManager.PlaySound(Main.instance.MainSounds.SOUND_CLICK, 1);
         this.Hide(true, true);
     }
 
     private void _buyPromo() {
-        SoundManager.PlaySound(Main.instance.MainSounds.SOUND_CLICK, 1);
+        Gem.SoundManager.PlaySound(Main.instance.MainSounds.SOUND_CLICK, 1);
         if(m_commercialPromotion != null && Main.HasInstance && Main.instance.Purchase != null) {
             // A handler is added on every Buy tap and only removed once a transaction succeeds, so
             // it can be added more than once before that.

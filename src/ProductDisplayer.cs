@@ -1,6 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
-using ObvoVan.Gem;
+using static ObvoVan.Gem;
 using ObvoVan;
 
 /// <summary>
@@ -191,7 +191,7 @@ public class ProductDisplayer : MonoBehaviour {
 	}
 	
 	private void _onClick() {
-		SoundManager.PlaySound(Main.instance.MainSounds.SOUND_CLICK);
+		Gem.SoundManager.PlaySound(Main.instance.MainSounds.SOUND_CLICK);
 		Main.instance.Purchase.BuyItem(ProductID);
 		// Raised with no null check, so a click throws if no listener is attached; the purchase
 		// call before it has already been made.

@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 
-using ObvoVan.Gem;
+using static ObvoVan.Gem;
 
 /// <summary>
 /// Fills the profile labels and the player's stats, then sets up the XP and money bars.

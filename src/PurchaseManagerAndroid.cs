@@ -183,20 +183,20 @@ public class PurchaseManagerAndroid : PurchaseManager {
 		newPurchase.CurrencyCode = product.CurrencyCode;
 		newPurchase.AndroidSignedJSON = result.purchase.signature;
 		
-		if(product.Type == PurchasedItemTypes.PACK && Main.instance.CatapultPurchase.CommercialPromotion != null)
+		if(product.Type == (int)StoreProductType.PACK && Main.instance.CatapultPurchase.CommercialPromotion != null)
 		{
 			newPurchase.PackPromoID = Main.instance.CatapultPurchase.CommercialPromotion.Key;
 		}
 		
 		m_purchasesToVerify.Add(newPurchase);
 		
-		if(product.Type == PurchasedItemTypes.PRIMARY_MONEY) {
+		if(product.Type == (int)StoreProductType.PRIMARY_MONEY) {
 			Main.instance.Player.NumPrimaryMoneyWinToAnimate += product.Amount;
 			Main.instance.Player.MoneyPrimary += product.Amount;
-		} else if(product.Type == PurchasedItemTypes.SECONDARY_MONEY) {
+		} else if(product.Type == (int)StoreProductType.SECONDARY_MONEY) {
 			Main.instance.Player.NumSecondaryMoneyWinToAnimate += product.Amount;
 			Main.instance.Player.MoneySecondary += product.Amount;
-		} else if(product.Type == PurchasedItemTypes.PACK && Main.instance.CatapultPurchase.CommercialPromotion != null) {
+		} else if(product.Type == (int)StoreProductType.PACK && Main.instance.CatapultPurchase.CommercialPromotion != null) {
 			Main.instance.Player.NumPrimaryMoneyWinToAnimate += Main.instance.CatapultPurchase.CommercialPromotion.PrimaryMoney;
 			Main.instance.Player.MoneyPrimary += Main.instance.CatapultPurchase.CommercialPromotion.PrimaryMoney;
 			Main.instance.Player.NumSecondaryMoneyWinToAnimate += Main.instance.CatapultPurchase.CommercialPromotion.SecondaryMoney;

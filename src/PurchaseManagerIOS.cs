@@ -5,7 +5,7 @@ using UnityEngine;
 
 using UnionAssets.FLE;
 
-using ObvoVan.Gem;
+using static ObvoVan.Gem;
 using Newtonsoft.Json.Linq;
 
 public class PurchaseManagerIOS : PurchaseManager 

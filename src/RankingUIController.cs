@@ -4,7 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ObvoVan;
-using ObvoVan.Gem;
+using static ObvoVan.Gem;
 
 public class RankingUIController : UIControllerBase {
 

@@ -29,7 +29,7 @@ public static class GameStateTypeExtensions {
     /// counts as a withdrawal.
     /// </summary>
     public static EndGameReason GetEndGameReason(this GameStateType type) {
-        if(type == GameStateType.FIND_PLAYER) {
+        if(type == GameStateType.PRE_GAME) {
             return EndGameReason.LEFT_BEFORE_FIND_PLAYER;
         }
         
@@ -59,37 +59,37 @@ public static class GameTypeExtension {
     /// Single-player modes (training, tutorial) never run a timeout.
     /// </summary>
     public static bool ShouldUseTimeout(this GameType type) {
-        return type == GameType.AI || type == GameType.CLASSIC || type == GameType.ONE_V_THREE;
+        return type == GameType.AI || type == GameType.ONE_V_ONE || type == GameType.ONE_V_THREE;
     }
     
     /// <summary>
     /// Only modes with human opponents use the network; AI games run locally.
     /// </summary>
     public static bool ShouldUseNetwork(this GameType type) {
-        return type == GameType.CLASSIC || type == GameType.ONE_V_THREE;
+        return type == GameType.ONE_V_ONE || type == GameType.ONE_V_THREE;
     }
     
     public static bool ShouldUseTracking(this GameType type) {
-        return type == GameType.TUTORIAL || type == GameType.AI || type == GameType.CLASSIC || type == GameType.ONE_V_THREE;
+        return type == GameType.TUTORIAL || type == GameType.AI || type == GameType.ONE_V_ONE || type == GameType.ONE_V_THREE;
     }
     
     public static bool ShouldPayCourseFee(this GameType type) {
-        return type == GameType.AI || type == GameType.CLASSIC || type == GameType.ONE_V_THREE;
+        return type == GameType.AI || type == GameType.ONE_V_ONE || type == GameType.ONE_V_THREE;
     }
     
     public static bool ShouldUseStats(this GameType type) {
-        return type == GameType.AI || type == GameType.CLASSIC || type == GameType.ONE_V_THREE;
+        return type == GameType.AI || type == GameType.ONE_V_ONE || type == GameType.ONE_V_THREE;
     }
     
     public static bool ShouldUseGUI(this GameType type) {
-        return type == GameType.AI || type == GameType.CLASSIC || type == GameType.ONE_V_THREE;
+        return type == GameType.AI || type == GameType.ONE_V_ONE || type == GameType.ONE_V_THREE;
     }
     
     /// <summary>
     /// Tutorial and AI games can't be picked by the player.
     /// </summary>
     public static bool CanBeChosen(this GameType type) {
-        return type == GameType.CLASSIC || type == GameType.ONE_V_THREE || type == GameType.TRAINING;
+        return type == GameType.ONE_V_ONE || type == GameType.ONE_V_THREE || type == GameType.TRAINING;
     }
     
     /// <summary>
@@ -98,7 +98,7 @@ public static class GameTypeExtension {
     public static int NumPlayers(this GameType type) {
         if(type == GameType.TUTORIAL || type == GameType.TRAINING) {
             return 1;
-        } else if(type == GameType.AI || type == GameType.CLASSIC) {
+        } else if(type == GameType.AI || type == GameType.ONE_V_ONE) {
             return 2;
         } else if(type == GameType.ONE_V_THREE) {
             return 4;

@@ -1,6 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
-using ObvoVan.Gem;
+using static ObvoVan.Gem;
 /// <summary>
 /// Screen of settings of the settings overlay screen; it displays the specific UI elements; it gets the messages of the system and shows it to user
 /// </summary>

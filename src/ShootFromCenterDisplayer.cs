@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using ObvoVan.Gem;
+using static ObvoVan.Gem;
 
 /// <summary>
 /// Four sprite quarters form a circle that fades in, pulses between MinAlpha and MaxAlpha, then

@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
-using ObvoVan.Gem;
+using static ObvoVan.Gem;
 
 /// <summary>
 /// Screen of the shop ingame, it displays the specific UI elements; it gets the messages of the system and shows it to user, also it controls the list of the product displayers
@@ -271,15 +271,15 @@ public class ShopUIController : UIControllerBase
 		}
 
 		// Any type other than GOLD is treated as diamonds.
-		ParticleSystem particlesFX = (type == MoneyType.GOLD) ? this.GoldFX : this.DiamFX;
-		Vector3 endPos = (type == MoneyType.GOLD) ? this.MoneyBar.TxtPrimaryMoney.transform.position : this.MoneyBar.TxtSecondaryMoney.transform.position;
+		ParticleSystem particlesFX = (type == MoneyType.PRIMARY) ? this.GoldFX : this.DiamFX;
+		Vector3 endPos = (type == MoneyType.PRIMARY) ? this.MoneyBar.TxtPrimaryMoney.transform.position : this.MoneyBar.TxtSecondaryMoney.transform.position;
 
 		float[] durationFX = null;
 		// The six entries per table are indexed by IndexDisplayed, the product's position within
 		// its own list, so a seventh pack in one currency would go out of range.
 		if (Main.instance.IsPortrait)
 		{
-			if (type == MoneyType.GOLD)
+			if (type == MoneyType.PRIMARY)
 			{
 				durationFX = PortraitGoldDurationFX;
 			}
@@ -290,7 +290,7 @@ public class ShopUIController : UIControllerBase
 		}
 		else
 		{
-			if (type == MoneyType.GOLD)
+			if (type == MoneyType.PRIMARY)
 			{
 				durationFX = LandscapeGoldDurationFX;
 			}

@@ -1,5 +1,5 @@
 using UnityEngine;
-using ObvoVan.Gem;
+using static ObvoVan.Gem;
 
 /// <summary>
 /// Achievements screen. It shows each achievement's progress and sends redeem requests. On exit it

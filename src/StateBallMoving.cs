@@ -252,8 +252,8 @@ public class StateBallMoving : State {
 		ball.IsDead = true;
 
 		// Make sure we're not rechecking our ball
-		foreach(FoulBall foulBall in m_foulBalls) {
-			if(foulBall.Ball == ball) {
+		foreach(FoulBall existing in m_foulBalls) {
+			if(existing.Ball == ball) {
 				return;
 			}
 		}

@@ -1,5 +1,5 @@
 using UnityEngine;
-using ObvoVan.Gem;
+using static ObvoVan.Gem;
 using System.Collections.Generic;
 
 /// <summary>
@@ -65,7 +65,7 @@ public class StateBalls : ObvoVan.State
         {
           m_productsPrecision.Add(product);
         }
-        else if (product.Type == (int) InGameProductType.BALL_GRAPHICS)
+        else if (product.Type == (int) InGameProductType.BALL_SKIN)
         {
           // Only skins are split by ownership. Power and precision keep every product, and
           // _getFirst skips the owned ones.
@@ -269,7 +269,7 @@ public class StateBalls : ObvoVan.State
       }
       
       // If it's a skin, go to the top so we can see it easier
-      if (product != null && product.Type == (int) InGameProductType.BALL_GRAPHICS)
+      if (product != null && product.Type == (int) InGameProductType.BALL_SKIN)
       {
         // Scroll near the top, where the owned skins are shown.
         m_ballsUIController.ScrollRect.verticalNormalizedPosition = 0.9f;
@@ -278,7 +278,7 @@ public class StateBalls : ObvoVan.State
 
 
     // Purchase the product
-    if (m_ballsUIController != null && product.Type == (int) InGameProductType.BALL_GRAPHICS)
+    if (m_ballsUIController != null && product.Type == (int) InGameProductType.BALL_SKIN)
     {
       // Find it
       InGameProduct targetProduct = product;
@@ -318,7 +318,7 @@ public class StateBalls : ObvoVan.State
 
     // Ask the bridge to purchase it
     Main.instance.CatapultPurchase.SignalOnPurchaseInGameItem += _onCatapultPurchaseInGameProduct;
-    Main.instance.CatapultPurchase.PurchaseInGameItem(product, product.Type == (int) InGameProductType.BALL_GRAPHICS);
+    Main.instance.CatapultPurchase.PurchaseInGameItem(product, product.Type == (int) InGameProductType.BALL_SKIN);
   }
 
   //! EVENT CALLBACK: when the popup to buy a product disappears
@@ -354,7 +354,7 @@ public class StateBalls : ObvoVan.State
       Debug.LogError("[StateBalls] The purchase of an InGameProduct didn't work");
       
       // Reset the graphics, if we can
-      if (m_currentProductBought != null && m_currentProductBought.Type == (int) InGameProductType.BALL_GRAPHICS)
+      if (m_currentProductBought != null && m_currentProductBought.Type == (int) InGameProductType.BALL_SKIN)
       {
         // Find it
         InGameProduct targetProduct = m_currentProductBought;
@@ -405,7 +405,7 @@ public class StateBalls : ObvoVan.State
   private void _onSelectBallSkin(InGameProduct product) 
   {
     // Check if we've got the skin
-    if (product == null || product.Type != (int) InGameProductType.BALL_GRAPHICS)    
+    if (product == null || product.Type != (int) InGameProductType.BALL_SKIN)    
     {
       return;
     }

@@ -1,8 +1,6 @@
 using UnityEngine;
-using ObvoVan.Gem;
+using static ObvoVan.Gem;
 using System.Collections.Generic;
-using ObvoVan.API.Comm.Messaging;
-using ObvoVan.API;
 
 /// <summary>
 /// Transient state. It starts the first training course straight away, or goes Home with a notice

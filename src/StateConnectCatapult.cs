@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.Events;
 
 using ObvoVan;
-using ObvoVan.Gem;
+using static ObvoVan.Gem;
 
 public class StateConnectCatapult : State
 {
@@ -77,7 +77,7 @@ public class StateConnectCatapult : State
 			Debug.Log("[StateConnectCatapult] Connecting by registering a new account");
 			
 			//Tracking
-			Main.instance.Tracking.TrackLogin();
+			Main.instance.Tracking.TrackLogin(false);
 
 			m_connectParams.AuthUsingRegister(null, CEntityUtil.GeneratePassword());
 		}

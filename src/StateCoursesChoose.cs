@@ -1,7 +1,6 @@
 using UnityEngine;
-using ObvoVan.Gem;
+using static ObvoVan.Gem;
 using System.Collections.Generic;
-using ObvoVan.API;
 
 /// <summary>
 /// Course choice screen, used both for normal play and for challenging a friend.

@@ -92,7 +92,7 @@ public class StateDetermineNextState : ObvoVan.State
                     // pass, coming back from EndLevel, ends the game.
                     if (game.Players.Count <= 1 || game.NumActivePlayers <= 1)
                     {
-                        if (game.StateType == (int)GameStateType.MID_GAME || game.StateType == (int)GameStateType.END_GAME)
+                        if (game.StateType == (int)GameStateType.PLAYING || game.StateType == (int)GameStateType.FINISHED)
                         {
                             if (FSM.PrevState == null || FSM.PrevState.Name != "EndLevel")
                             {

@@ -77,7 +77,7 @@ public class StateEndGame : ObvoVan.State
                     {
                         Main.instance.Tracking.TrackAIFinished(ScoreStatus.LEFT_BEFORE_FIND_PLAYER);
                     }
-                    else if (m_game.StateType == (int)GameStateType.MID_GAME)
+                    else if (m_game.StateType == (int)GameStateType.PLAYING)
                     {
                         Main.instance.Tracking.TrackAIFinished(ScoreStatus.QUIT);
                     }
@@ -91,7 +91,7 @@ public class StateEndGame : ObvoVan.State
                     {
                         Main.instance.Tracking.TrackCourseFinished(m_game.CourseKey, durationInSec, ScoreStatus.LEFT_BEFORE_FIND_PLAYER);
                     }
-                    else if (m_game.StateType == (int)GameStateType.MID_GAME)
+                    else if (m_game.StateType == (int)GameStateType.PLAYING)
                     {
                         Main.instance.Tracking.TrackCourseFinished(m_game.CourseKey, durationInSec, ScoreStatus.QUIT);
                     }
@@ -242,7 +242,7 @@ public class StateEndGame : ObvoVan.State
             dto.GameKey, playerRank, dto.MoneyWon, (MoneyType)dto.MoneyWonType, dto.NewMoneyAmount, dto.XPWon, dto.NewXPAmount));
 
         // If we quit before or after the game was played, just clean up
-        if (m_didQuit && (m_game.StateType == (int)GameStateType.PRE_GAME || m_game.StateType == (int)GameStateType.POST_GAME))
+        if (m_didQuit && (m_game.StateType == (int)GameStateType.PRE_GAME || m_game.StateType == (int)GameStateType.FINISHED))
         {
             this._moveOn();
             dto.Destroy();

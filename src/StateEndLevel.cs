@@ -1,7 +1,5 @@
-using CatapultServer;
-using Product;
 using System.Collections.Generic;
-using ObvoVan.Gem;
+using static ObvoVan.Gem;
 using UnityEngine;
 
 ///

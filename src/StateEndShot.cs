@@ -1,6 +1,4 @@
-using CatapultServer;
-using Product;
-using ObvoVan.Gem;
+using static ObvoVan.Gem;
 using UnityEngine;
 
 /// <summary>

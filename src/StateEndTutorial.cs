@@ -26,7 +26,7 @@ public class StateEndTutorial : ObvoVan.State {
             foreach (var course in courses) {
                // The first SINGLE course found wins at once; otherwise the cheapest selectable
                // course by entry fee is chosen.
-               if (course.Type == (int)GameType.SINGLE) {
+               if (course.Type == (int)GameType.ONE_V_ONE) {
                   firstCourse = course;
                   break;
                }

@@ -1,8 +1,5 @@
 using UnityEngine;
-using ObvoVan.Gem;
-using ObvoVan.API;
-using ObvoVan.API.Comm.Messaging;
-using ObvoVan.API.Exp;
+using static ObvoVan.Gem;
 
 /// <summary>
 /// Sends the message passed as arg to the client logger, then always changes to Disconnect with

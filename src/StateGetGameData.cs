@@ -4,7 +4,6 @@ using UnityEngine;
  * State to get our game data (courses, products, achievements, leagues) and our hourly bonus
  */
 using ObvoVan;
-using ObvoVan.CCallback;
 using System;
 
 /// <summary>

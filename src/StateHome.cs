@@ -549,7 +549,7 @@ public class StateHome : State
     
 	private void _onVerifiedStorePurchase(StoreProduct product)
 	{
-		if (product != null && product.Type == StoreProduct.ProductType.BALL) 
+		if (product != null && product.Type == (int)StoreProductType.PACK) 
         {
 			foreach (BtnHomeDisplayer btn in m_homeUIController.BtnHomeDisplayers) 
 			{

@@ -145,7 +145,7 @@ public class StateLoadLevel : State
 		}
 
 		// A rejoined game skips PreGame even when the server still reports PRE_GAME.
-		if (Main.instance.Player.CurrGame.StateType == GameStateType.PRE_GAME && !game.IsRejoiningGame)
+		if (Main.instance.Player.CurrGame.StateType == (int)GameStateType.PRE_GAME && !game.IsRejoiningGame)
 		{
 			FSM.ChangeState("PreGame");
 		}

@@ -276,7 +276,7 @@ public class StatePreGame : State
 		}
 		else
 		{
-			game.StateType = GameStateType.COUNTDOWN;
+			game.StateType = (int)GameStateType.COUNTDOWN;
 		}
 	}
 	

@@ -1,9 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using ObvoVan.Gem;
-using ObvoVan.Utils;
-using ObvoVan.RemoteNotification;
+using static ObvoVan.Gem;
 
 /// <summary>
 /// Ranking screen state. Keeps a cache of eight lists plus eight main-player rows (world, country,
@@ -60,10 +58,10 @@ public class StateRanking : ObvoVan.State {
 		m_rankingUIController.BtnLastRanking.onClick.AddListener(_onSwitchMode);
 		m_rankingUIController.BtnCurrentRanking.onClick.AddListener(_onSwitchMode);
 
-		m_rankingUIController.BtnRankingWorld.onClick.AddListener(_onSelectWorldRanking);
-		m_rankingUIController.BtnRankingCountry.onClick.AddListener(_onSelectCountryRanking);
-		m_rankingUIController.BtnRankingFriends.onClick.AddListener(_onSelectFriendsRanking);
-		m_rankingUIController.BtnRankingLeague.onClick.AddListener(_onSelectLeagueRanking);
+		m_rankingUIController.BtnRankingWorld.onClick.AddListener(() => _onSelectWorldRanking());
+		m_rankingUIController.BtnRankingCountry.onClick.AddListener(() => _onSelectCountryRanking());
+		m_rankingUIController.BtnRankingFriends.onClick.AddListener(() => _onSelectFriendsRanking());
+		m_rankingUIController.BtnRankingLeague.onClick.AddListener(() => _onSelectLeagueRanking());
 
 		// The connect button only gets a listener for players not yet on Facebook; End removes it
 		// either way.

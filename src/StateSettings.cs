@@ -1,8 +1,6 @@
 using System;
 using UnityEngine;
-using ObvoVan.Gem;
-using ObvoVan.GUI;
-using ObvoVan.RemoteNotification;
+using static ObvoVan.Gem;
 
 /// <summary>
 /// Settings screen state. Toggles write straight to PlayerSave or the server as they change, with
@@ -182,7 +180,7 @@ public class StateSettings : ObvoVan.State {
 	private void _onClickAcceptChallenge(bool isChecked) {
 		SoundManager.PlaySound(Main.instance.MainSounds.SOUND_CLICK);
 
-		Main.instance.CatapultUser.UpdateInvitationStatus(isChecked ? InvitationUserStatus.Enabled : InvitationUserStatus.Disabled);
+		Main.instance.CatapultUser.UpdateInvitationStatus(isChecked ? InvitationUserStatus.ACCEPT_ALL : InvitationUserStatus.REFUSE_ALL);
 	}
 
 	/// <summary>

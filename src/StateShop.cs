@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using ObvoVan;
-using ObvoVan.Gem;
+using static ObvoVan.Gem;
 
 public class StateShop : ObvoVan.State
 {
@@ -40,7 +40,7 @@ public class StateShop : ObvoVan.State
 		// visit.
 		Main.instance.Tracking.TrackVisitShop(FSM.PrevState.Name);
 
-		SoundManager.PlayMusic(Main.instance.MainSounds.MUSIC_HOME, 0.8f);
+		Gem.SoundManager.PlayMusic(Main.instance.MainSounds.MUSIC_HOME, 0.8f);
 				
 		// Without a purchase manager nothing in this screen can work, so we leave for the error
 		// state before touching the UI.
@@ -154,7 +154,7 @@ public class StateShop : ObvoVan.State
 	
 	private void _onClickBack()
 	{
-		SoundManager.PlaySound(Main.instance.MainSounds.SOUND_CLICK);
+		Gem.SoundManager.PlaySound(Main.instance.MainSounds.SOUND_CLICK);
 		
 		if (m_shopUIController != null)
 			m_shopUIController.BtnBack.onClick.RemoveAllListeners();

@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
 
-using ObvoVan.Gem;
+using static ObvoVan.Gem;
 
 /// <summary>
 /// Starts play for a loaded level: sets up the game UI, holes and starting player, records
@@ -42,7 +42,7 @@ public class StateStartLevel : ObvoVan.State {
 		loadLevelState.InitHoles();
 
 		// Update game state
-		game.StateType = GameStateType.PLAYING;
+		game.StateType = (int)GameStateType.PLAYING;
 		game.CurrPlayerIndex = game.StartingPlayerIndex;
 
 		// Start tracking

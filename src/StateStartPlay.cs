@@ -1,4 +1,4 @@
-using ObvoVan.Gem;
+using static ObvoVan.Gem;
 using UnityEngine;
 
 /// <summary>

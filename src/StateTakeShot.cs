@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using ObvoVan.Gem;
+using static ObvoVan.Gem;
 using UnityEngine;
 
 /// <summary>

@@ -1,4 +1,4 @@
-using ObvoVan.Gem;
+using static ObvoVan.Gem;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -71,7 +71,7 @@ public class StateWaitForResync : ObvoVan.State {
 			if (m_playerUI.UIMessageInfo != null) {
 				m_playerUI.UIMessageInfo.SignalOnHide -= _quitGame;
 				if (m_playerUI.UIMessageInfo.IsShowing) {
-					m_playerUI.UIMessageInfo.HideImmediately(animate: true);
+					m_playerUI.UIMessageInfo.HideImmediately();
 				}
 			}
         	if (m_playerUI.BtnBack != null) {
@@ -135,7 +135,7 @@ public class StateWaitForResync : ObvoVan.State {
 			m_playerUI.UIMessageInfo.SignalOnHide += _quitGame;
 			// Quitting waits until the message has been shown for 2 seconds and hidden; without a
 			// message box it quits at once.
-			m_playerUI.UIMessageInfo.Show(quitMessage, 2, hideTimeOnComplete: true);
+			m_playerUI.UIMessageInfo.Show(quitMessage, 2);
 		} else {
 			_quitGame();
 		}

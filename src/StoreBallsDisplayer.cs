@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using ObvoVan.Gem;
+using static ObvoVan.Gem;
 
 public class StoreBallsDisplayer : BaseBallsDisplayer 
 {

@@ -1,6 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
-using ObvoVan.Gem;
+using static ObvoVan.Gem;
 /// <summary>
 /// Tie break message UI controller table; it contents the show and hide animations of the final message.
 /// </summary>

@@ -1,5 +1,5 @@
 using UnityEngine;
-using ObvoVan.Gem;
+using static ObvoVan.Gem;
 /// <summary>
 /// Tie break screen controller; it contents the two objects that we show in tie break and nothing more.
 /// </summary>

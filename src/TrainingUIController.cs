@@ -1,6 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
-using ObvoVan.Gem;
+using static ObvoVan.Gem;
 /// <summary>
 /// The screen of training; it shows the title and handles the back button to leave the training.
 /// </summary>

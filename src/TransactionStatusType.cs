@@ -9,5 +9,8 @@ public enum TransactionStatusType
 	COMPLETED, 
 	RESTORED, 
 	FAILED, 
-	ERROR
+	ERROR, 
+	// Failures the server's verification answers with (PurchaseCatapultConnection)
+	FAILED_ALREADY_PURCHASED, 
+	FAILED_UNVERIFIABLE
 }

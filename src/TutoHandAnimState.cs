@@ -17,5 +17,11 @@ public enum TutoHandAnimState
 	/// <summary>
 	/// TOTAL is 12 and counts NONE, so the animation steps run from 1 to 11.
 	/// </summary>
-	TOTAL
+	TOTAL, 
+	/// <summary>
+	/// TutoHand.NextAnimState's bounds: LEFT_RIGHT is the last step (past it the hand wraps to the
+	/// start) and ANDROID_BACK the first, skipped on a wrap, so a looping demo restarts at FADE_IN.
+	/// </summary>
+	LEFT_RIGHT = TOTAL, 
+	ANDROID_BACK = NONE
 }

@@ -1,6 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
-using ObvoVan.Gem;
+using static ObvoVan.Gem;
 /// <summary>
 /// Tutorial screen controller; it contents the show and hide animations of the messages (UI instructions and UI system messages) and the hand.
 /// </summary>

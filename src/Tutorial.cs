@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using ObvoVan;
-using ObvoVan.Helpers;
 
 /// <summary>
 /// Holds the state of the tutorial, 

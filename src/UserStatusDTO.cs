@@ -1,23 +1,15 @@
 using System;
-using com.obvovan.gem.unity;
-using com.obvovan.gem;
-using com.obvovan.microgolfmulti.server.@event.dto;
-using com.obvovan.gem.util;
 using Newtonsoft.Json;
 using Ionic.Zlib;
-using ObvoVan.Gem;
+using static ObvoVan.Gem;
 using ObvoVan;
-using com.obvovan.gem.exception;
-using ObvoVan.Unity;
 
 using UnityEngine;
 
 using System;
 using Newtonsoft.Json;
 
-using com.obvovan.microgolfmulti.client.action;
-using ObvoVan.Gem;
-using ObvoVan.Unity;
+using static ObvoVan.Gem;
 
 //This class was generated automatically, please DO NOT change any code here
 //as this code will be deleted on next code generation

@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using System;
 using ObvoVan;
-using ObvoVan.Gem;
+using static ObvoVan.Gem;
 
 /// <summary>
 /// Player header: avatar, name, level and an XP bar drawn by x scale, where scale 1 - p shows
@@ -102,7 +102,7 @@ public class XPBarDisplayer : MonoBehaviour {
 	}
 	
 	public void OnClickProfile() {
-		SoundManager.PlaySound(Main.instance.MainSounds.SOUND_CLICK);
+		Gem.SoundManager.PlaySound(Main.instance.MainSounds.SOUND_CLICK);
 		if (Scene.CurrSceneName != "Profile") {
 			Scene.ChangeScene("Profile");
 		}

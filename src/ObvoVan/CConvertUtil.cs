@@ -235,11 +235,11 @@ public class CConvertUtil
 			// try and get first item as a string
 			try
 			{
-				string firstItem = ((JValue)jArr.GetItem(0)).Value<string>();
+				string firstItem = ((JValue)jArr[0]).Value<string>();
 				if (firstItem == "java.util.ArrayList")
 				{
 					// valid Java array: use contents instead
-					jArr = (JArray)jArr.GetItem(1);
+					jArr = (JArray)jArr[1];
 				}
 			}
 			catch
