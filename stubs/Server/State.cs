@@ -61,6 +61,9 @@ namespace StandInServer
         readonly long m_startMS = NowMS();
         int m_nextGame = 1;
 
+        /// <summary>For tests: the account the stand-in keeps under this key, or null.</summary>
+        public Account FindAccount(string key) { lock (m_sync) return m_accounts.TryGetValue(key, out Account a) ? a : null; }
+
         public static long NowMS() { return DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(); }
 
         void LoadData()

@@ -1,0 +1,76 @@
+// Test helper: boots the game as the start does (Gem, Main under it, scene "Login") on the engine
+// stand-in, against an in-process game-server stand-in on a free port, and runs frames until a
+// condition holds. Tests run one at a time: the engine stand-in is one global loop.
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using ObvoVan;
+using StandInServer;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public sealed class GameHarness : IDisposable
+{
+	public readonly GameServer Server;
+	public readonly string DataPath;
+	public readonly List<string> States = new List<string>();
+
+	public GameHarness(GameServer server = null, string dataPath = null)
+	{
+		EngineLoop.Reset();
+		typeof(PlayerSave).GetField("m_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+		DataPath = dataPath ?? Directory.CreateTempSubdirectory("game-").FullName;
+		Application.persistentDataPath = DataPath;
+		Server = server ?? new GameServer(0);
+		if (server == null) Server.Start();
+		CatapultConstants.Ports = new[] { Server.Port };
+
+		EngineLoop.SetLoadedLevel("Login");
+		GameObject gem = new GameObject("Gem");
+		gem.AddComponent<Gem>();
+		GameObject main = new GameObject("Main");
+		main.transform.SetParent(gem.transform);
+		main.AddComponent<global::Main>();
+		Gem.FSM.SignalOnStateChanged += (prev, curr) => States.Add(curr.Name);
+		RunFrames(1);
+	}
+
+	public static global::Main Main { get { return global::Main.instance; } }
+
+	public void RunFrames(int count)
+	{
+		for (int i = 0; i < count; i++) EngineLoop.Frame();
+	}
+
+	/// <summary>Runs frames (real time passes between them) until the condition holds or the time is up.</summary>
+	public bool RunUntil(Func<bool> condition, double seconds = 10)
+	{
+		Stopwatch clock = Stopwatch.StartNew();
+		while (!condition())
+		{
+			if (clock.Elapsed.TotalSeconds > seconds) return false;
+			EngineLoop.Frame();
+			Thread.Sleep(2);
+		}
+		return true;
+	}
+
+	/// <summary>J2's path: the guest button's state change, then the login until game data is in.</summary>
+	public void LoginAsGuest()
+	{
+		RunUntil(() => Gem.FSM.CurrState != null && Gem.FSM.CurrState.Name == "Init");
+		Gem.FSM.ChangeState("ConnectCatapult", new ConnectCatapultData());
+		Assert.True(RunUntil(() => States.Contains("GetGameData") && Main.Player != null && Gem.LocalDB.GetByLocation<Course>("Course.").Count > 0), "guest login: " + string.Join(" > ", States));
+	}
+
+	public void Dispose()
+	{
+		EngineLoop.Reset();
+		Server.Stop();
+	}
+}
