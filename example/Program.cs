@@ -25,13 +25,7 @@ namespace Example
 
 			Application.persistentDataPath = Path.Combine(AppContext.BaseDirectory, "PersistentData");
 			Resources.Folder = Path.Combine(AppContext.BaseDirectory, "Resources");
-			EngineLoop.SetLoadedLevel("Login");
-
-			GameObject gem = new GameObject("Gem");
-			gem.AddComponent<Gem>();
-			GameObject main = new GameObject("Main");
-			main.transform.SetParent(gem.transform);
-			main.AddComponent<global::Main>();
+			Boot();
 
 			Stopwatch clock = Stopwatch.StartNew();
 			double last = 0;
@@ -43,6 +37,17 @@ namespace Example
 				Thread.Sleep(16);
 			}
 			UnityEngine.Debug.Log("[Start] Frame loop ended after " + clock.Elapsed.TotalSeconds.ToString("0.0") + " s");
+		}
+
+		/// <summary>The boot scene: "Login" loaded, Gem's object, and Main's object kept with it.</summary>
+		public static void Boot()
+		{
+			EngineLoop.SetLoadedLevel("Login");
+			GameObject gem = new GameObject("Gem");
+			gem.AddComponent<Gem>();
+			GameObject main = new GameObject("Main");
+			main.transform.SetParent(gem.transform);
+			main.AddComponent<global::Main>();
 		}
 	}
 }

@@ -1,4 +1,4 @@
-// Test helper: boots the game as the start does (Gem, Main under it, scene "Login") on the engine
+// Test helper: boots the game through the start's Boot (Gem, Main under it, scene "Login") on the engine
 // stand-in, against an in-process game-server stand-in on a free port, and runs frames until a
 // condition holds. Tests run one at a time: the engine stand-in is one global loop.
 using System;
@@ -30,12 +30,7 @@ public sealed class GameHarness : IDisposable
 		if (server == null) Server.Start();
 		CatapultConstants.Ports = new[] { Server.Port };
 
-		EngineLoop.SetLoadedLevel("Login");
-		GameObject gem = new GameObject("Gem");
-		gem.AddComponent<Gem>();
-		GameObject main = new GameObject("Main");
-		main.transform.SetParent(gem.transform);
-		main.AddComponent<global::Main>();
+		Example.Program.Boot();
 		Gem.FSM.SignalOnStateChanged += (prev, curr) => States.Add(curr.Name);
 		RunFrames(1);
 	}
