@@ -249,10 +249,8 @@ public class StateBalls : ObvoVan.State
       if (shop != null)
       {
         shop.MoneyTypeNeed = (MoneyType)product.PriceMoneyType;
-        // The shortfall in the product's own currency. Example: price 500, primary money 320, so
-        // the need is 180.
-        shop.MoneyNeed = (product.PriceMoneyType == (int) MoneyType.PRIMARY) ? (product.PriceAmount - Main.instance.Player.MoneyPrimary) : 
-                                                                               (product.PriceAmount - Main.instance.Player.MoneySecondary);
+        // The whole price in the product's own currency: the shop compares it with the balance.
+        shop.MoneyNeed = product.PriceAmount;
       }
       Scene.ChangeScene("Shop", false);
       return;
@@ -535,9 +533,9 @@ public class StateBalls : ObvoVan.State
     int aKeyValue = a.BallUpgradeValue;
     int bKeyValue = b.BallUpgradeValue;
     
-    // -1 means no upgrade value. If either side lacks one, both fall back to a case-insensitive
-    // key comparison.
-    if (aKeyValue != -1 && bKeyValue != -1)
+    // 0 means no upgrade value (BallUpgradeValue's answer). If either side lacks one, both fall
+    // back to a case-insensitive key comparison.
+    if (aKeyValue != 0 && bKeyValue != 0)
     {
       return (aKeyValue < bKeyValue) ? -1 : ((aKeyValue > bKeyValue) ? 1 : 0);
     }

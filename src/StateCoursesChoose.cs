@@ -147,10 +147,8 @@ public class StateCoursesChoose : ObvoVan.State
       if (shop != null)
       {
         shop.MoneyTypeNeed = (MoneyType)course.EntryFeeType;
-        // The shortfall in the course's fee currency. Example: fee 100, secondary money 40, so the
-        // need is 60.
-        shop.MoneyNeed     = (course.EntryFeeType == (int) MoneyType.PRIMARY) ? (course.EntryFee - Main.instance.Player.MoneyPrimary) : 
-                                                                                (course.EntryFee - Main.instance.Player.MoneySecondary);
+        // The whole fee in the course's fee currency: the shop compares it with the balance.
+        shop.MoneyNeed     = course.EntryFee;
       }
       Scene.ChangeScene("Shop", false);
       return;
