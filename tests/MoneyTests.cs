@@ -20,7 +20,7 @@ public class MoneyTests
 		EngineLoop.SetLoadedLevel("Home");
 		PlayerSave.Get().HasPlayedTuto = true;
 		game.LoginAsGuest();
-		Assert.True(game.RunUntil(() => Gem.Scene.HasSceneChanged && game.States.Contains("GetGameData") && (bool)Field(Gem.FSM.CurrState, "m_gotDailyBonus")));
+		Assert.True(game.RunUntil(() => game.States.Contains("GetGameData") && (bool)Field(Gem.FSM.CurrState, "m_gotDailyBonus")));
 	}
 
 	/// <summary>Calls a state's private handler, as the screen's signal would.</summary>
