@@ -37,6 +37,8 @@ public class XPBarDisplayer : MonoBehaviour {
 		set {
 			m_player = value;
 			if (value != null) {
+				value.SignalOnXPChange -= _onXPChange;
+				value.SignalOnXPChange += _onXPChange;
 				// Setting Player updates name, border colour and avatar at once; null leaves the
 				// display unchanged.
 				TxtLevel.text = "" + value.CurrLevel;
@@ -70,6 +72,9 @@ public class XPBarDisplayer : MonoBehaviour {
 		m_tweenStar = null;
 		m_tweenAlpha = null;
 		m_TxtLvlCanvasGroup = null;
+		if (m_player != null) {
+			m_player.SignalOnXPChange -= _onXPChange;
+		}
 		m_player = null;
 		TxtPlayerName = null;
 		
