@@ -64,6 +64,9 @@ namespace StandInServer
         /// <summary>For tests: the account the stand-in keeps under this key, or null.</summary>
         public Account FindAccount(string key) { lock (m_sync) return m_accounts.TryGetValue(key, out Account a) ? a : null; }
 
+        /// <summary>For tests: a new account, as a guest sign-up makes it (not signed in).</summary>
+        public Account AddAccount(string nickname) { lock (m_sync) return NewAccount(nickname); }
+
         public static long NowMS() { return DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(); }
 
         void LoadData()
