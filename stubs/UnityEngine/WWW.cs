@@ -1,10 +1,13 @@
 // Stand-in for the Unity engine: WWW and WWWForm, real HTTP through HttpClient. The request runs on
-// a background task; a coroutine that yields the WWW resumes once isDone.
+// a background task; a coroutine that yields the WWW resumes once isDone. HTTPS servers are checked
+// against this machine's trusted certificates and those given to TrustCertificate.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
+using System.Net.Security;
+using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -13,12 +16,32 @@ namespace UnityEngine
 {
 	public class WWW : CustomYieldInstruction, IDisposable
 	{
-		private static readonly HttpClient s_client = new HttpClient();
+		private static readonly X509Certificate2Collection s_trusted = new X509Certificate2Collection();
+		private static readonly HttpClient s_client = new HttpClient(new HttpClientHandler { ServerCertificateCustomValidationCallback = IsTrusted });
 		private readonly CancellationTokenSource m_cancel = new CancellationTokenSource();
 		private volatile bool m_isDone;
 		private byte[] m_bytes;
 		private string m_error;
 		private Dictionary<string, string> m_responseHeaders;
+
+		/// <summary>Trusts a root certificate besides this machine's, as a device trusts one its user installed (a test's own server's).</summary>
+		public static void TrustCertificate(X509Certificate2 certificate)
+		{
+			lock (s_trusted) s_trusted.Add(certificate);
+		}
+
+		// The machine's verdict, unless only the chain failed and it builds up to a certificate given to TrustCertificate.
+		private static bool IsTrusted(HttpRequestMessage request, X509Certificate2 certificate, X509Chain chain, SslPolicyErrors errors)
+		{
+			if (errors != SslPolicyErrors.RemoteCertificateChainErrors) return errors == SslPolicyErrors.None;
+			using (X509Chain own = new X509Chain())
+			{
+				own.ChainPolicy.TrustMode = X509ChainTrustMode.CustomRootTrust;
+				own.ChainPolicy.RevocationMode = X509RevocationMode.NoCheck;
+				lock (s_trusted) own.ChainPolicy.CustomTrustStore.AddRange(s_trusted);
+				return own.Build(certificate);
+			}
+		}
 
 		public WWW(string url) : this(url, null, null) { }
 
