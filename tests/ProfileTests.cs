@@ -153,18 +153,20 @@ public class ProfileTests
 	}
 
 	[Fact]
-	public void J13_WorldCountryAndLastSeasonLeagueRankingsComeInRankingOrder()
+	public void J13_WorldCountryFriendsAndLastSeasonLeagueRankingsComeInRankingOrder()
 	{
 		using (GameHarness game = new GameHarness())
 		{
 			StateHooks.LoginAndStay(game);
 			Player player = GameHarness.Main.Player;
+			List<string> keys = new List<string>();
 			foreach (object[] p in new[] { new object[] { "Ann", 900, 300, "FR" }, new object[] { "Bob", 100, 0, "US" }, new object[] { "Cid", 700, 5000, "US" } })
 			{
 				StandInServer.Account a = game.Server.AddAccount((string)p[0]);
 				a.MoneyPrimary = (int)p[1];
 				a.XP = (int)p[2];
 				a.Country = (string)p[3];
+				keys.Add(a.Key);
 			}
 			StateRanking state = Gem.FSM.GetState<StateRanking>();
 			RankingCatapultConnection ranking = GameHarness.Main.CatapultRanking;
@@ -186,6 +188,12 @@ public class ProfileTests
 			StateHooks.Listen(ranking, "SignalOnGetPlayersRanking", state, "_onGetPlayersRanking");
 			ranking.GetCountryRanking(new CountryRankingDTO { IsCurrentRanking = true, CountryCode = GameHarness.Main.Country });
 			Assert.Equal(new[] { "Cid", player.GolfNickname, "Bob" }, load("CurrentCountry").Select(r => r.GolfNickname));
+
+			FriendsRankingDTO friends = new FriendsRankingDTO();
+			friends.AddFriendsKey(new List<string> { keys[1], keys[2] });
+			StateHooks.Listen(ranking, "SignalOnGetPlayersRanking", state, "_onGetPlayersRanking");
+			ranking.GetFriendsRanking(friends);
+			Assert.Equal(new[] { "Cid", player.GolfNickname, "Bob" }, load("CurrentFriends").Select(r => r.GolfNickname));
 
 			StateHooks.SetField(state, "m_isCurrentRanking", false);
 			StateHooks.Listen(ranking, "SignalOnGetPlayersRanking", state, "_onGetPlayersRanking");

@@ -131,6 +131,9 @@ public class SettingsTests
 			Assert.Equal(48 * 60 * 60, reminder.Time);
 			Assert.Equal(Gem.Localise.Get(LocaliseConstants.NOTIFICATION_DAILYBONUS_TITLE), reminder.Title);
 			Assert.True(Gem.Save.LoadObject<PlayerSave>(PlayerSave.FILE_NAME).HasAcceptedDailyBonusNotification);
+			StateHooks.Call(settings, "_onClickNotifications", false);
+			Assert.Empty(SA_Singleton<AndroidNotificationManager>.instance.LoadPendingNotifications(true));
+			Assert.False(Gem.Save.LoadObject<PlayerSave>(PlayerSave.FILE_NAME).HasAcceptedDailyBonusNotification);
 
 			Player player = GameHarness.Main.Player;
 			StateHooks.Call(settings, "_onClickAcceptChallenge", false);
