@@ -206,7 +206,7 @@ public class ProfileTests
 	}
 
 	[Fact]
-	public void XPLevelsGrowByTheirMultipliersAndLeaguesCoverTheirLevelRanges()
+	public void XPLevelsGrowByTheirMultipliersLeaguesCoverLevelRangesAndRankingRowsSortByRank()
 	{
 		// Cumulative XP per level: 0, 50, 250, then each step is the previous one times 3, 2, 2, 1.75, ...
 		long[] starts = { 0, 50, 250, 850, 2050, 4450, 8650 };
@@ -224,6 +224,11 @@ public class ProfileTests
 		League bronze = new League { MinLevel = 1, MaxLevel = 4 }, gold = new League { MinLevel = 10 };
 		Assert.Equal(new[] { false, true, true, false }, new[] { 0, 1, 4, 5 }.Select(bronze.IsInLeague));
 		Assert.Equal(new[] { false, true, true }, new[] { 9, 10, 1000 }.Select(gold.IsInLeague));
+
+		List<PlayerRankingDTO> rows = new[] { 3, 1, 2 }.Select(r => new PlayerRankingDTO { Ranking = r, XP = 850 * r }).ToList();
+		rows.Sort();
+		Assert.Equal(new[] { 1, 2, 3 }, rows.Select(r => r.Ranking));
+		Assert.Equal(new[] { 4, 4, 5 }, rows.Select(r => r.Level));
 	}
 
 	[Fact]
