@@ -80,10 +80,16 @@ static class StateHooks
 	{
 		PlayerSave.Get().HasPlayedTuto = true;
 		DisconnectedManager.NEXT_SCENE_NAME = "Login";
-		game.LoginAsGuest();
-		StateGetGameData state = Gem.FSM.GetState<StateGetGameData>();
-		Assert.True(game.RunUntil(() => Field<bool>(state, "m_gotDailyBonus")));
-		DisconnectedManager.Clear();
+		try
+		{
+			game.LoginAsGuest();
+			StateGetGameData state = Gem.FSM.GetState<StateGetGameData>();
+			Assert.True(game.RunUntil(() => Field<bool>(state, "m_gotDailyBonus")));
+		}
+		finally
+		{
+			DisconnectedManager.Clear();
+		}
 		typeof(Main).GetProperty("MainSounds").SetValue(GameHarness.Main, GameHarness.Main.gameObject.AddComponent<MainSounds>());
 	}
 }

@@ -78,7 +78,11 @@ sealed class AnalyticsListener : IDisposable
 		new Thread(Accept) { IsBackground = true }.Start();
 	}
 
-	public bool Received(string eventType) { lock (Requests) return Requests.Any(r => r.Contains("&eventType=" + eventType + "&")); }
+	/// <summary>The request line of the user's event, or null.</summary>
+	public string Find(string uid, string eventType)
+	{
+		lock (Requests) return Requests.FirstOrDefault(r => r.Contains("&uid=" + uid + "&eventType=" + eventType + "&"));
+	}
 
 	void Accept()
 	{
@@ -241,10 +245,10 @@ public class SettingsTests
 			using (GameHarness game = new GameHarness())
 			{
 				StateHooks.LoginAndStay(game);
-				Assert.True(game.RunUntil(() => analytics.Received("golfchall_login") && analytics.Received("cp_load")));
-				string login;
-				lock (analytics.Requests) login = analytics.Requests.First(r => r.Contains("eventType=golfchall_login"));
-				Assert.StartsWith("GET /trackEvent?apiKey=PROD_ANALYTICS_API_KEY&uid=" + PlayerSave.Get().TrackingUID + "&eventType=golfchall_login&", login);
+				string uid = PlayerSave.Get().TrackingUID;
+				Assert.True(game.RunUntil(() => analytics.Find(uid, "golfchall_login") != null && analytics.Find(uid, "cp_load") != null));
+				string login = analytics.Find(uid, "golfchall_login");
+				Assert.StartsWith("GET /trackEvent?apiKey=PROD_ANALYTICS_API_KEY&uid=" + uid + "&eventType=golfchall_login&", login);
 				Assert.Contains("&player_type=guest&cp_delta=", login);
 				Assert.Contains("[ERROR] - Gem - No state for scene 'Login' {golfUID: -1, golfNickname: Guest-1,", errors.ToString());
 			}
