@@ -1,0 +1,307 @@
+// The playing jobs (J19-J23) through the game's own code on the stand-ins. The level files, the play
+// screen and the ball prefabs are engine assets that aren't here: the tests write their own level text
+// into a temp Resources folder, and where a screen would drive a state they drive it the same way.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using ObvoVan;
+using UnityEngine;
+using Xunit;
+
+/// <summary>Test helper: a temp Resources folder (the shipped resources copied in) with level files.</summary>
+public sealed class TempLevels : IDisposable
+{
+	// 3 rows x 4 cols of 40 px tiles (4 units), par 2: grass, a start area, a hole, a rotated half wall, a wall outline.
+	public const string PLAIN = "0\n3,4,40,2,Plain\n1,2,1,1,2,2,1|4,1,1,1,1|7|90,1\n0,0,40,0,40,10,0,10";
+
+	private readonly string m_oldFolder = Resources.Folder;
+	public readonly string Folder = Directory.CreateTempSubdirectory("res-").FullName;
+
+	public TempLevels(params string[] plainLevels)
+	{
+		foreach (string file in Directory.GetFiles(m_oldFolder)) File.Copy(file, Path.Combine(Folder, Path.GetFileName(file)));
+		Directory.CreateDirectory(Path.Combine(Folder, "Levels"));
+		foreach (string name in plainLevels) Write(name, PLAIN);
+		Resources.Folder = Folder;
+	}
+
+	public void Write(string name, string text) { File.WriteAllText(Path.Combine(Folder, "Levels", name + ".txt"), text); }
+
+	public void Dispose() { Resources.Folder = m_oldFolder; }
+}
+
+/// <summary>
+/// Test helper: another player's plain client speaking the frame protocol ([int32 big-endian length][zlib JSON])
+/// to the server stand-in, signed in as a new guest.
+/// </summary>
+public sealed class RawClient : IDisposable
+{
+	public const string E = "com.obvovan.microgolfmulti.server.event.";
+	private readonly GameHarness m_game;
+	private readonly TcpClient m_tcp;
+	private readonly List<JObject> m_received = new List<JObject>();
+	public readonly string Key;
+
+	public RawClient(GameHarness game, string nickname)
+	{
+		m_game = game;
+		m_tcp = new TcpClient("127.0.0.1", game.Server.Port);
+		new Thread(_read) { IsBackground = true }.Start();
+		Send("Version", new JObject { ["version"] = CatapultConstants.VERSION, ["platform"] = "android", ["appName"] = "test" });
+		Wait("Version");
+		Send("Auth", new JObject { ["authPluginName"] = "RegisterAuthPlugin", ["data"] = new JObject { ["nickname"] = nickname, ["hashedpassword"] = "x" } });
+		Key = (string)Wait("Auth")["attachment"]["user"]["key"];
+	}
+
+	public void Send(string ev, JToken attachment)
+	{
+		JObject dto = new JObject { ["success"] = true, ["event"] = ev, ["attachment"] = attachment, ["requestUID"] = Guid.NewGuid().ToString(), ["class"] = "com.obvovan.catapult.entity.event.EventDTO" };
+		MemoryStream ms = new MemoryStream();
+		using (ZLibStream z = new ZLibStream(ms, CompressionLevel.Fastest, true)) z.Write(Encoding.UTF8.GetBytes(dto.ToString(Formatting.None)));
+		byte[] payload = ms.ToArray();
+		byte[] len = { (byte)(payload.Length >> 24), (byte)(payload.Length >> 16), (byte)(payload.Length >> 8), (byte)payload.Length };
+		m_tcp.GetStream().Write(len.Concat(payload).ToArray());
+	}
+
+	/// <summary>Runs the game's frames until this client has received the event (named in full or by its end), and takes it.</summary>
+	public JObject Wait(string ev)
+	{
+		JObject found = null;
+		Assert.True(m_game.RunUntil(() => (found = _take(ev)) != null), "the raw client waited for " + ev);
+		return found;
+	}
+
+	private JObject _take(string ev)
+	{
+		lock (m_received)
+		{
+			JObject o = m_received.FirstOrDefault(x => (string)x["event"] == ev || ((string)x["event"]).EndsWith("." + ev));
+			m_received.Remove(o);
+			return o;
+		}
+	}
+
+	private void _read()
+	{
+		try
+		{
+			NetworkStream stream = m_tcp.GetStream();
+			byte[] len = new byte[4];
+			while (true)
+			{
+				stream.ReadExactly(len, 0, 4);
+				byte[] payload = new byte[(len[0] << 24) | (len[1] << 16) | (len[2] << 8) | len[3]];
+				stream.ReadExactly(payload, 0, payload.Length);
+				using (StreamReader r = new StreamReader(new ZLibStream(new MemoryStream(payload), CompressionMode.Decompress)))
+				{
+					JObject o = JObject.Parse(r.ReadToEnd());
+					lock (m_received) m_received.Add(o);
+				}
+			}
+		}
+		catch (Exception) { }
+	}
+
+	public void Dispose() { m_tcp.Close(); }
+}
+
+public class PlayTests
+{
+	/// <summary>
+	/// The scenes' screens aren't here: Main's scene handler would find no UI and go to Error (then Disconnect).
+	/// The test stands in for the screens, so it unhooks that handler and drives the states itself.
+	/// </summary>
+	private static void WithoutScreens()
+	{
+		Gem.Scene.SignalOnSceneLoaded -= GameHarness.Main.OnSceneLoaded;
+	}
+
+	/// <summary>The ball prefab's parts the game's code uses (the prefab is an engine asset), given to a player.</summary>
+	private static Ball GiveBall(GamePlayer player, float x, float y)
+	{
+		GameObject obj = new GameObject("Ball " + player.Key);
+		obj.AddComponent<Rigidbody2D>();
+		Ball ball = obj.AddComponent<Ball>();
+		ball.BaseCollider = obj.AddComponent<CircleCollider2D>();
+		player.Ball = ball;
+		ball.BallTransform.localPosition = new Vector3(x, y, player.IsMainPlayer ? 4f : 3f);
+		return ball;
+	}
+
+	/// <summary>Signs in as a guest who has played the tutorial, on no screens: the flow ends on the (empty) Home scene.</summary>
+	private static void LoginToHome(GameHarness game)
+	{
+		WithoutScreens();
+		PlayerSave.Get().HasPlayedTuto = true;
+		game.LoginAsGuest();
+		Assert.True(game.RunUntil(() => Application.loadedLevelName == "Home"), string.Join(" > ", game.States));
+	}
+
+	[Fact]
+	public void J19_LevelLoaderParsesTheLevelTextAndReportsAMissingFile()
+	{
+		using (TempLevels files = new TempLevels("plain"))
+		using (GameHarness game = new GameHarness())
+		using (StringWriter errors = new StringWriter())
+		{
+			TextWriter stderr = Console.Error;
+			Console.SetError(errors);
+			List<Level> loaded = null;
+			try
+			{
+				GameHarness.Main.Levels.GetLevels(new List<string> { "plain", "missing" }, levels => loaded = new List<Level>(levels));
+				Assert.True(game.RunUntil(() => loaded != null));
+			}
+			finally { Console.SetError(stderr); }
+
+			Assert.Contains("Can't load level 'missing' - the level file doesn't exist", errors.ToString());
+			Level level = Assert.Single(loaded);
+			Assert.Equal(("plain", 3, 4, 2, "Plain", 16f, 12f), (level.Name, level.Rows, level.Cols, level.Par, level.DisplayName, level.Width, level.Height));
+			Assert.Equal(12, level.Tiles.Count);
+			Assert.Equal(TileType.START_AREA, level.GetTile(0, 1).Type);
+			Assert.Equal(ObstacleType.HOLE, level.GetTile(6).Obstacle);
+			Tile halfWall = level.GetTile(9.5f, 9f);
+			Assert.Equal((2, 2, ObstacleType.HALF_WALL, 90), (halfWall.Row, halfWall.Col, halfWall.Obstacle, halfWall.Rotation));
+			Assert.Equal(new[] { new Vector2(0, 0), new Vector2(4, 0), new Vector2(4, 1), new Vector2(0, 1) }, Assert.Single(level.Walls).Points);
+		}
+	}
+
+	[Fact]
+	public void J20_TutorialAndTrainingCreateTheSinglePlayerGameAndAskForTheGameScene()
+	{
+		using (TempLevels files = new TempLevels("tuto_1", "tuto_2", "training_1", "training_2", "training_3"))
+		using (GameHarness game = new GameHarness())
+		{
+			// A new guest hasn't played the tutorial: after the game data, GetGameData goes to ChooseTutorial.
+			WithoutScreens();
+			game.LoginAsGuest();
+			Assert.True(game.RunUntil(() => Application.loadedLevelName == "Game"), string.Join(" > ", game.States));
+			Game tuto = GameHarness.Main.Player.CurrGame;
+			Assert.Equal("ChooseTutorial", game.States.Last());
+			Assert.Equal((GameType.TUTORIAL, "Course.Tutorial"), (tuto.TypeAsGameType, tuto.CourseKey));
+			Assert.Equal(new[] { "tuto_1", "tuto_2" }, tuto.Levels.Select(l => l.Name));
+			Assert.True(tuto.IsReady);
+
+			// Back on the Home scene, its training button's state.
+			EngineLoop.SetLoadedLevel("Home");
+			Gem.FSM.ChangeState("ChooseTraining");
+			Assert.True(game.RunUntil(() => Application.loadedLevelName == "Game"));
+			Game training = GameHarness.Main.Player.CurrGame;
+			Assert.Equal((GameType.TRAINING, "Course.Training"), (training.TypeAsGameType, training.CourseKey));
+			Assert.True(game.RunUntil(() => training.IsReady));
+			Assert.Equal(new[] { "training_1", "training_2", "training_3" }, training.Levels.Select(l => l.Name));
+		}
+	}
+
+	[Fact]
+	public void J21_OnlineMatchJoinsRelaysAndReplaysActionsAndTheEndSetsMoneyXpAndStats()
+	{
+		using (TempLevels files = new TempLevels("miami_1", "miami_2", "miami_3", "miami_4", "tiebreak_1"))
+		using (GameHarness game = new GameHarness())
+		{
+			LoginToHome(game);
+			Player player = GameHarness.Main.Player;
+
+			// The course screen's play button: a new game on the server, its levels loaded, the Game scene.
+			player.FindServerGame(Gem.LocalDB.Get<Course>("Course.Miami"));
+			Assert.True(game.RunUntil(() => player.CurrGame != null && player.CurrGame.Levels != null && Application.loadedLevelName == "Game"));
+			Game match = player.CurrGame;
+			using (RawClient other = new RawClient(game, "Other"))
+			{
+				other.Send(RawClient.E + "game.FindOrCreateGame", new JObject { ["courseKey"] = "Course.Miami" });
+				Assert.Equal(match.Key, (string)other.Wait("game.FindOrCreateGame")["attachment"]["key"]);
+				Assert.True(game.RunUntil(() => match.IsReady));
+				Assert.Equal(new[] { player.Key, other.Key }, match.Players.Select(p => p.Key));
+				Assert.Equal(400, player.MoneyPrimary);
+
+				// The lobby: both ready (what PreGame sends once the game is ready), the server moves on to the countdown.
+				GameHarness.Main.CatapultGame.PlayerIsReady(match.Key, GameStateType.PRE_GAME);
+				other.Send(RawClient.E + "game.PlayerIsReady", new JObject { ["gameKey"] = match.Key, ["gameStateType"] = 0 });
+				Assert.True(game.RunUntil(() => match.StateType == (int)GameStateType.COUNTDOWN));
+
+				// The play screen's balls; StartLevel's part (its screen is absent): playing, the first player's turn.
+				Ball mine = GiveBall(player, 6f, 6f);
+				Ball theirs = GiveBall(match.Players[1], 10f, 6f);
+				match.StateType = (int)GameStateType.PLAYING;
+				match.CurrPlayerIndex = match.StartingPlayerIndex;
+
+				// Our shot (what TakeShot sends) is relayed to the other player.
+				GameHarness.Main.CatapultGame.PlayerShootBall(match.Key, new Vec3Int(1000, 0, 0), 9000, match.FixBallStates());
+				JObject shot = other.Wait("game.notify.NotifyPlayerAction");
+				Assert.Equal((player.Key, 3, 9000), ((string)shot["origin"], (int)shot["attachment"]["actionType"], (int)shot["attachment"]["force"]));
+
+				// Their turn: DetermineNextState waits for their actions, which are queued and replayed on their ball.
+				match.UpdateCurrPlayerIndex();
+				List<string> seen = new List<string>();
+				theirs.SignalOnAim += (dir, force) => seen.Add("aim " + dir.X + " " + force);
+				theirs.SignalOnShoot += (dir, force, shots) => seen.Add("shoot " + dir.Y + " " + force + " " + shots);
+				Gem.FSM.ChangeState("DetermineNextState");
+				Assert.True(game.RunUntil(() => Gem.FSM.CurrState.Name == "WaitForAction"));
+				JObject action = (JObject)shot["attachment"];
+				action["actionType"] = 2; action["posOrDir"]["x"] = 707; action["force"] = 500;
+				other.Send(RawClient.E + "game.notify.NotifyPlayerAction", action);
+				action["actionType"] = 3; action["posOrDir"]["y"] = 707; action["force"] = 12000;
+				other.Send(RawClient.E + "game.notify.NotifyPlayerAction", action);
+				Assert.True(game.RunUntil(() => Gem.FSM.CurrState.Name == "BallMoving"), string.Join(" > ", game.States));
+				Assert.Equal(new[] { "aim 707 500", "shoot 707 12000 1" }, seen);
+
+				// The end: we won the level; EndGame sends the scores and the server's NotifyGameFinished sets money, XP and stats.
+				player.SetScoreForLevel(1, 0);
+				match.Players[1].SetScoreForLevel(0, 0);
+				Gem.FSM.ChangeState("EndGame", EndGameReason.NORMAL);
+				Assert.True(game.RunUntil(() => match.GameFinishedInfoDTO != null));
+				Assert.Equal((580L, 180L, 1L), (player.MoneyPrimary, player.CurrXP, player.Stats.Stats1v1.NumGames));
+				Assert.Equal(1, (int)other.Wait("game.notify.NotifyGameFinished")["attachment"]["finalPosition"]);
+			}
+		}
+	}
+
+	[Fact]
+	public void J21_AIJoinsThroughASimulatedEventAndShootsAtItsTargetAreaWithItsForce()
+	{
+		using (TempLevels files = new TempLevels("tiebreak_1"))
+		using (GameHarness game = new GameHarness())
+		{
+			// The AI course's levels are the ones the AI has target areas for: 25 x 40 grass tiles of 4 units.
+			string grass = "0\n25,40,40,3,Grass\n" + string.Join(",", Enumerable.Repeat("1", 1000));
+			foreach (string name in new[] { "Level1", "Level2", "Level175" }) files.Write(name, grass);
+			LoginToHome(game);
+			Player player = GameHarness.Main.Player;
+			player.FindServerGame(Gem.LocalDB.Get<Course>("Course.Rio"));
+			Assert.True(game.RunUntil(() => player.CurrGame != null && player.CurrGame.TieBreakLevel != null));
+			Game match = player.CurrGame;
+
+			// What PreGame's AI timer does (its lobby screen is absent): the AI joins through a simulated NotifyPlayerJoined.
+			AIPlayer ai = AIPlayer.Create();
+			ai.JoinGame(match);
+			Assert.Equal(new GamePlayer[] { player, ai }, match.Players);
+			Assert.True(match.IsReady);
+
+			// Balls (ours on row 3, the AI's on row 12 col 25); StartLevel's part with the AI starting; the AI's turn starts its timer.
+			GiveBall(player, 10f, 14f);
+			Vec3Int dir = null;
+			int force = 0;
+			GiveBall(ai, 25 * 4 + 2, 12 * 4 + 2).SignalOnShoot += (d, f, n) => { dir = new Vec3Int(d.X, d.Y); force = f; };
+			match.StateType = (int)GameStateType.PLAYING;
+			match.CurrPlayerIndex = 1;
+			Gem.FSM.ChangeState("DetermineNextState");
+			Assert.True(game.RunUntil(() => dir != null, 30), string.Join(" > ", game.States));
+
+			// Each level's target area for tile (12, 25): its aim tile and force, the force spread over the ball's power.
+			(int row, int col, float forcePC, float spreadDeg) = match.CurrLevel.Name == "Level1" ? (6, 29, 0.5f * 0.8f, 0f)
+				: match.CurrLevel.Name == "Level2" ? (9, 38, 1f, 5f) : (11, 18, 0.92f * 0.8f + 0.6f * 0.2f, 3f);
+			double aim = Math.Atan2(row * 4 + 2 - (12 * 4 + 2), col * 4 + 2 - (25 * 4 + 2)) * 180 / Math.PI;
+			double shotAngle = Math.Atan2(dir.Y, dir.X) * 180 / Math.PI;
+			Assert.InRange(shotAngle, aim - spreadDeg - 0.1, aim + spreadDeg + 0.1);
+			Assert.InRange(force, 18000000 * forcePC - 100, 18000000 * forcePC + 100);
+			Assert.Equal("BallMoving", Gem.FSM.CurrState.Name);
+		}
+	}
+}
