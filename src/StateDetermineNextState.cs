@@ -116,8 +116,8 @@ public class StateDetermineNextState : ObvoVan.State
                 // If we're in a new level, check whether the game should continue or end
                 if (m_currLevelIndex != game.CurrLevelIndex)
                 {
-                    // The level we just finished
-                    Level levelToCheck = (game.Levels != null && m_currLevelIndex >= 0 && m_currLevelIndex < game.Levels.Count) ? game.Levels[m_currLevelIndex] : null;
+                    // The level we just finished (past the normal levels, the tie-break level, as Game.CurrLevel maps it)
+                    Level levelToCheck = (game.Levels != null && m_currLevelIndex >= 0 && m_currLevelIndex < game.Levels.Count) ? game.Levels[m_currLevelIndex] : game.TieBreakLevel;
 
                     // Update the current level's index
                     m_currLevelIndex = game.CurrLevelIndex;
@@ -132,9 +132,7 @@ public class StateDetermineNextState : ObvoVan.State
                             m_currLevelIndex = 0;
 
                             EndGameReason endGameReason = EndGameReason.NORMAL;
-                            // This reads the new current level, not levelToCheck, to pick the
-                            // tie-break reason.
-                            if (game.CurrLevel.IsTieBreaker)
+                            if (levelToCheck != null && levelToCheck.IsTieBreaker)
                                 endGameReason = EndGameReason.TIE_BREAK;
 
                             FSM.ChangeState("EndGame", endGameReason);

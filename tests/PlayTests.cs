@@ -128,8 +128,9 @@ public class PlayTests
 	{
 		GameObject obj = new GameObject("Ball " + player.Key);
 		obj.AddComponent<Rigidbody2D>();
+		CircleCollider2D collider = obj.AddComponent<CircleCollider2D>();
 		Ball ball = obj.AddComponent<Ball>();
-		ball.BaseCollider = obj.AddComponent<CircleCollider2D>();
+		ball.BaseCollider = collider;
 		player.Ball = ball;
 		ball.BallTransform.localPosition = new Vector3(x, y, player.IsMainPlayer ? 4f : 3f);
 		return ball;
@@ -275,7 +276,7 @@ public class PlayTests
 			LoginToHome(game);
 			Player player = GameHarness.Main.Player;
 			player.FindServerGame(Gem.LocalDB.Get<Course>("Course.Rio"));
-			Assert.True(game.RunUntil(() => player.CurrGame != null && player.CurrGame.TieBreakLevel != null));
+			Assert.True(game.RunUntil(() => player.CurrGame != null && player.CurrGame.TieBreakLevel != null && Application.loadedLevelName == "Game"));
 			Game match = player.CurrGame;
 
 			// What PreGame's AI timer does (its lobby screen is absent): the AI joins through a simulated NotifyPlayerJoined.
@@ -302,6 +303,42 @@ public class PlayTests
 			Assert.InRange(shotAngle, aim - spreadDeg - 0.1, aim + spreadDeg + 0.1);
 			Assert.InRange(force, 18000000 * forcePC - 100, 18000000 * forcePC + 100);
 			Assert.Equal("BallMoving", Gem.FSM.CurrState.Name);
+		}
+	}
+
+	[Fact]
+	public void J22_FourPlayerLevelEndsEarlyWithSharedPointsAndMinusOneForTheLeaverThenTheGameEnds()
+	{
+		using (TempLevels files = new TempLevels("paris_1"))
+		using (GameHarness game = new GameHarness())
+		{
+			LoginToHome(game);
+			Player player = GameHarness.Main.Player;
+
+			// A one-level game for four, no tie-break level chosen, as the server hands it; the program loads and plays it.
+			Game match = new Game { Key = "Game.Four", Type = (int)GameType.ONE_V_THREE, CourseKey = "Course.Paris", LevelNamesChosen = new List<string> { "paris_1" } };
+			match.AddPlayer(player, 0);
+			foreach (string name in new[] { "B", "C", "D" }) match.AddPlayer(new GamePlayer { Key = "Player." + name, GolfNickname = name, PlayerBall = PlayerBall.DEFAULT }, -1);
+			player.LoadAndPlayGame(match);
+			Assert.True(game.RunUntil(() => match.IsReady && Application.loadedLevelName == "Game"));
+			Ball[] balls = match.Players.Select((p, i) => GiveBall(p, 4f * i + 2f, 2f)).ToArray();
+			match.StateType = (int)GameStateType.PLAYING;
+
+			// D leaves (the server's NotifyPlayerLeft, mid-game: D keeps the slot); we and B hole out in 2, C has 4 shots.
+			NotifyPlayerLeftDTO left = new NotifyPlayerLeftDTO { GamePlayerKey = "Player.D", Reason = (int)EndGameReason.WITHDRAW, NewStateType = (int)GameStateType.PLAYING };
+			Gem.Catapult.SimulateEvent(RawClient.E + "game.notify.NotifyPlayerLeft", left, match.Key);
+			Assert.True(match.Players[3].PlayerHasLeft);
+			foreach (int i in new[] { 0, 1 }) { balls[i].CurrNumShots = 2; balls[i].IsFullyPutted = true; }
+			balls[2].CurrNumShots = 4;
+
+			// C's turn: C can't win any more, so the level ends (C gets one more than the most shots); the last level: the game ends.
+			match.CurrPlayerIndex = 2;
+			Gem.FSM.ChangeState("DetermineNextState");
+			Assert.True(game.RunUntil(() => game.States.Contains("EndGame")), string.Join(" > ", game.States));
+			Assert.Equal(new[] { "DetermineNextState", "EndLevel", "DetermineNextState", "EndGame" }, game.States.SkipWhile(n => n != "DetermineNextState").Take(4));
+			Assert.Equal(new[] { 3, 3, 1, -1 }, match.Players.Select(p => p.GetScoreForLevel(0)));
+			Assert.Equal(new[] { 3, 3, 1, -1 }, match.Players.Select(p => p.TotalScore));
+			Assert.Equal(0, match.StartingPlayerIndex);
 		}
 	}
 }
