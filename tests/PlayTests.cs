@@ -34,6 +34,9 @@ public sealed class TempLevels : IDisposable
 
 	public void Write(string name, string text) { File.WriteAllText(Path.Combine(Folder, "Levels", name + ".txt"), text); }
 
+	/// <summary>A level of grass tiles only (40 px, 4 units each), which the map builder builds without prefabs.</summary>
+	public static string Grass(int rows, int cols) { return "0\n" + rows + "," + cols + ",40,3,Grass\n" + string.Join(",", Enumerable.Repeat("1", rows * cols)); }
+
 	public void Dispose() { Resources.Folder = m_oldFolder; }
 }
 
@@ -271,8 +274,7 @@ public class PlayTests
 		using (GameHarness game = new GameHarness())
 		{
 			// The AI course's levels are the ones the AI has target areas for: 25 x 40 grass tiles of 4 units.
-			string grass = "0\n25,40,40,3,Grass\n" + string.Join(",", Enumerable.Repeat("1", 1000));
-			foreach (string name in new[] { "Level1", "Level2", "Level175" }) files.Write(name, grass);
+			foreach (string name in new[] { "Level1", "Level2", "Level175" }) files.Write(name, TempLevels.Grass(25, 40));
 			LoginToHome(game);
 			Player player = GameHarness.Main.Player;
 			player.FindServerGame(Gem.LocalDB.Get<Course>("Course.Rio"));
@@ -339,6 +341,84 @@ public class PlayTests
 			Assert.Equal(new[] { 3, 3, 1, -1 }, match.Players.Select(p => p.GetScoreForLevel(0)));
 			Assert.Equal(new[] { 3, 3, 1, -1 }, match.Players.Select(p => p.TotalScore));
 			Assert.Equal(0, match.StartingPlayerIndex);
+		}
+	}
+
+	[Fact]
+	public void J23_RejoinAfterADropAppliesTheResyncAndLeavingIsAnsweredAndNotified()
+	{
+		using (TempLevels files = new TempLevels())
+		using (GameHarness game = new GameHarness())
+		{
+			foreach (string name in new[] { "miami_1", "miami_2", "miami_3", "miami_4", "tiebreak_1" }) files.Write(name, TempLevels.Grass(3, 4));
+			LoginToHome(game);
+			string key = GameHarness.Main.Player.Key;
+			GameHarness.Main.Player.FindServerGame(Gem.LocalDB.Get<Course>("Course.Miami"));
+			Assert.True(game.RunUntil(() => GameHarness.Main.Player.CurrGame != null));
+			using (RawClient other = new RawClient(game, "Other"))
+			{
+				other.Send(RawClient.E + "game.FindOrCreateGame", new JObject { ["courseKey"] = "Course.Miami" });
+				JObject created = (JObject)other.Wait("game.FindOrCreateGame")["attachment"];
+				GameHarness.Main.CatapultGame.PlayerIsReady((string)created["key"], GameStateType.PRE_GAME);
+				other.Send(RawClient.E + "game.PlayerIsReady", new JObject { ["gameKey"] = created["key"], ["gameStateType"] = 0 });
+				other.Wait("game.notify.NotifyMoveOn");
+
+				// Our connection drops (the server closes it): the server keeps our place, the other player is told.
+				game.Server.FindAccount(key).Conn.Close();
+				Assert.True((bool)other.Wait("game.notify.NotifyPlayerLeft")["attachment"]["isDroppedConnection"]);
+				Assert.True(game.RunUntil(() => game.States.Last() == "Init"), string.Join(" > ", game.States));
+
+				// Back with the saved session (what Init does with it): GetGameData finds the dropped game and rejoins it.
+				Gem.FSM.ChangeState("ConnectCatapult", new ConnectCatapultData { PlayerSave = PlayerSave.Get() });
+				Func<Game> curr = () => GameHarness.Main.Player != null ? GameHarness.Main.Player.CurrGame : null;
+				Assert.True(game.RunUntil(() => curr() != null && curr().TieBreakLevel != null && Application.loadedLevelName == "Game"));
+				Game match = curr();
+				Assert.Equal(((string)created["key"], true), (match.Key, match.IsRejoiningGame));
+
+				// The other player is told and sends us the game as it has it: level 2, its turn, the scores.
+				Assert.Equal(key, (string)other.Wait("game.notify.NotifyPlayerRejoined")["attachment"]);
+				const string R = "com.obvovan.microgolfmulti.server.model.";
+				Func<int, int, JObject> vec = (x, y) => new JObject { ["class"] = R + "math.Vec3Int", ["x"] = x, ["y"] = y, ["z"] = 0 };
+				Func<int, JObject> resyncOf = score => new JObject
+				{
+					["class"] = R + "game.resync.GamePlayerResync", ["scoresPerLevel"] = new JArray(score), ["totalScore"] = score, ["hasPlayedLastShot"] = true,
+					["ball"] = new JObject { ["class"] = R + "game.resync.BallResync", ["currRotation"] = vec(0, 0), ["currPosition"] = vec(6000, 2000), ["lastPosition"] = vec(6000, 2000), ["startPosition"] = vec(2000, 2000), ["currNumShots"] = 1 },
+				};
+				other.Send(RawClient.E + "game.resync.ResyncGame", new JObject
+				{
+					["class"] = RawClient.E + "game.resync.dto.ResyncGameDTO", ["gameKey"] = match.Key, ["forPlayerKey"] = key,
+					["gameResync"] = new JObject
+					{
+						["class"] = R + "game.resync.GameResync", ["stateType"] = 2, ["type"] = 0, ["courseKey"] = "Course.Miami", ["levelNamesChosen"] = created["levelNamesChosen"],
+						["tieBreakLevelNameChosen"] = created["tieBreakLevelNameChosen"], ["players"] = new JArray(resyncOf(1), resyncOf(0)), ["currLevelIndex"] = 1, ["currPlayerIndex"] = 1, ["startingPlayerIndex"] = 1,
+					},
+				});
+				Assert.True(game.RunUntil(() => match.GameResync != null));
+
+				// Where PreGame goes for a rejoined game: WaitForResync applies it and builds the level (StartLevel then needs the
+				// play screen); with the balls, DetermineNextState resyncs the players and waits for the other player's turn.
+				Gem.FSM.ChangeState("WaitForResync");
+				Assert.True(game.RunUntil(() => Gem.FSM.CurrState.Name == "StartLevel"), string.Join(" > ", game.States));
+				Assert.Equal((1, 1, 1, GameStateType.PLAYING), (match.CurrLevelIndex, match.CurrPlayerIndex, match.StartingPlayerIndex, (GameStateType)match.StateType));
+				GiveBall(match.Players[0], 0, 0);
+				GiveBall(match.Players[1], 0, 0);
+				Gem.FSM.ChangeState("DetermineNextState");
+				Assert.True(game.RunUntil(() => Gem.FSM.CurrState.Name == "WaitForAction"), string.Join(" > ", game.States));
+				Assert.Equal(new[] { "ResyncGame", "DetermineNextState", "WaitForAction" }, game.States.TakeLast(3));
+				Assert.Equal((1, 1, false), (match.Players[0].TotalScore, match.Players[0].Ball.CurrNumShots, match.IsRejoiningGame));
+
+				// The other player leaves: the server answers it and tells us.
+				other.Send(RawClient.E + "game.LeaveGame", new JObject { ["gameKey"] = match.Key, ["reason"] = (int)EndGameReason.WITHDRAW });
+				Assert.True((bool)other.Wait("game.LeaveGame")["attachment"]["hasGameStarted"]);
+				Assert.True(game.RunUntil(() => match.Players[1].PlayerHasLeft));
+				Assert.Equal(EndGameReason.WITHDRAW, match.Players[1].PlayerHasLeftReason);
+
+				// We leave too (the quit button): the server's LeaveGameRetDTO sets our money and quit stats.
+				Player player = GameHarness.Main.Player;
+				player.QuitGame(EndGameReason.WITHDRAW);
+				Assert.True(game.RunUntil(() => player.Stats.Stats1v1.NumQuits == 1));
+				Assert.Equal((400L, 1L, 1L), (player.MoneyPrimary, player.Stats.Stats1v1.NumGames, (long)game.Server.FindAccount(key).Stats1v1["numQuits"]));
+			}
 		}
 	}
 }
