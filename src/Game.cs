@@ -920,8 +920,7 @@ public class Game : CEntity
         for (int i = 0; i < numPlayers; i++)
         {
             GamePlayer player1 = Players[i];
-            // Players who left are skipped as the first of a pair, but are still compared as the
-            // second.
+            // Players who left are skipped (their -1 can't change the standings)
             if (player1 == null || player1.PlayerHasLeft)
             {
                 continue;
@@ -930,7 +929,7 @@ public class Game : CEntity
             for (int j = i + 1; j < numPlayers; j++)
             {
                 GamePlayer player2 = Players[j];
-                if (player2 != null)
+                if (player2 != null && !player2.PlayerHasLeft)
                 {
                     int diffScore = player1.TotalScore - player2.TotalScore;
                     if (diffScore < 0)
@@ -965,14 +964,11 @@ public class Game : CEntity
         int[] scores = this.TypeAsGameType.NumPlayers() == 2 ? PlayerConstants.SCORES_2P : PlayerConstants.SCORES_4P;
         int minScore = scores[0];
         int maxScore = scores[scores.Length - 1];
-        // Score tables are ordered so the first entry is the lowest and the last the highest,
-        // making this value zero or negative; with one level left and a 2P table of {0, 3} it is
-        // -3.
+        // Score tables start with the first place's points, so this is the most a gap can still
+        // change by: with two levels left and the 2P table {1, 0} it is 2.
         int minDiffScore = (minScore - maxScore) * numLeftLevels;
 
-        // As maxDiffScore is never negative, this is true only when no levels remain or the
-        // table's range is zero and two compared players are tied; with levels remaining and
-        // distinct scores it is always false.
+        // True while the closest gap is no more than that.
         return maxDiffScore <= minDiffScore;
     }
 

@@ -121,13 +121,22 @@ public class PlayTests
 	/// The scenes' screens aren't here: Main's scene handler would find no UI and go to Error (then Disconnect).
 	/// The test stands in for the screens, so it unhooks that handler and drives the states itself.
 	/// </summary>
-	private static void WithoutScreens()
+	internal static void WithoutScreens()
 	{
 		Gem.Scene.SignalOnSceneLoaded -= GameHarness.Main.OnSceneLoaded;
 	}
 
+	/// <summary>
+	/// The boot scene's MainSounds component on Main's object (its clips are engine assets): the start doesn't add it,
+	/// and Main reads it once at its start, so the test puts it there.
+	/// </summary>
+	internal static void WithSounds()
+	{
+		typeof(global::Main).GetProperty("MainSounds").SetValue(GameHarness.Main, GameHarness.Main.gameObject.AddComponent<MainSounds>());
+	}
+
 	/// <summary>The ball prefab's parts the game's code uses (the prefab is an engine asset), given to a player.</summary>
-	private static Ball GiveBall(GamePlayer player, float x, float y)
+	internal static Ball GiveBall(GamePlayer player, float x, float y)
 	{
 		GameObject obj = new GameObject("Ball " + player.Key);
 		obj.AddComponent<Rigidbody2D>();
@@ -140,7 +149,7 @@ public class PlayTests
 	}
 
 	/// <summary>Signs in as a guest who has played the tutorial, on no screens: the flow ends on the (empty) Home scene.</summary>
-	private static void LoginToHome(GameHarness game)
+	internal static void LoginToHome(GameHarness game)
 	{
 		WithoutScreens();
 		PlayerSave.Get().HasPlayedTuto = true;
