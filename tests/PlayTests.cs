@@ -37,7 +37,11 @@ public sealed class TempLevels : IDisposable
 	/// <summary>A level of grass tiles only (40 px, 4 units each), which the map builder builds without prefabs.</summary>
 	public static string Grass(int rows, int cols) { return "0\n" + rows + "," + cols + ",40,3,Grass\n" + string.Join(",", Enumerable.Repeat("1", rows * cols)); }
 
-	public void Dispose() { Resources.Folder = m_oldFolder; }
+	public void Dispose()
+	{
+		Resources.Folder = m_oldFolder;
+		Directory.Delete(Folder, true);
+	}
 }
 
 /// <summary>
