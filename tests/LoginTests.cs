@@ -1,3 +1,4 @@
+using System.Reflection;
 using ObvoVan;
 using Xunit;
 
@@ -44,6 +45,49 @@ public class LoginTests
 			Assert.True(game.RunUntil(() => game.States.Contains("GetGameData")), string.Join(" > ", game.States));
 			Assert.Equal(key, GameHarness.Main.Player.Key);
 			Assert.Equal(first.Server.FindAccount(key).Token, PlayerSave.Get().SessionToken);
+		}
+	}
+
+	[Fact]
+	public void J4_GameDataFillsLocalDBTheBonusIsAddedAndADroppedGameIsRejoined()
+	{
+		using (GameHarness first = new GameHarness())
+		{
+			first.RunUntil(() => Gem.FSM.CurrState != null && Gem.FSM.CurrState.Name == "Init");
+			Gem.FSM.ChangeState("ConnectCatapult", new ConnectCatapultData());
+			Assert.True(first.RunUntil(() => GameHarness.Main.Player != null));
+			string key = GameHarness.Main.Player.Key;
+			long money = GameHarness.Main.Player.MoneyPrimary;
+
+			// Joins a game against the AI (asked before AskForBonus, so answered before it). Without the
+			// next scenes' UI, the state after GetGameData soon ends in Error -> Disconnect: the
+			// checks are made as AskForBonus's answer reaches StateHome, frames before that.
+			Game joined = null;
+			GameHarness.Main.CatapultGame.FindOrCreateGame("Course.Rio", null, g => joined = g);
+			FieldInfo showBonus = typeof(StateHome).GetField("m_shouldShowBonus", BindingFlags.Instance | BindingFlags.NonPublic);
+			Assert.True(first.RunUntil(() => (bool)showBonus.GetValue(Gem.FSM.GetState<StateHome>())));
+			Assert.NotNull(joined);
+			Assert.Equal(new[] { "Course.Tutorial", "Course.Training", "Course.Miami", "Course.Paris", "Course.Rio" }, Gem.LocalDB.GetByLocation<Course>("Course.").ConvertAll(c => c.Key));
+			Assert.Equal(4, Gem.LocalDB.GetByLocation<StoreProduct>("StoreProduct.").Count);
+			Assert.Equal(8, Gem.LocalDB.GetByLocation<InGameProduct>("InGameProduct.").Count);
+			Assert.Equal(4, Gem.LocalDB.GetByLocation<GameAchievement>("GameAchievement.").Count);
+			Assert.Equal(new[] { 1, 2, 3 }, Gem.LocalDB.GetByLocation<League>("League.").ConvertAll(l => l.LeagueNum));
+			Assert.Equal(1, GameHarness.Main.Player.Stats.Stats1v3.Type);
+			// The gift StateHome shows on that answer, taken as its button does.
+			Assert.True(Gem.Catapult.Publish(ServerEventnames.GET_BONUS));
+
+			// The connection drops (the app is killed) with the game on; the next login rejoins it, and
+			// the player has the bonus.
+			GameHarness game = new GameHarness(first.Server, first.DataPath);
+			Assert.True(game.RunUntil(() => first.Server.FindAccount(key).DroppedGameKey == joined.Key));
+			ConnectWithSavedSession(game);
+			Assert.True(game.RunUntil(() => GameHarness.Main.Player != null && GameHarness.Main.Player.CurrGame != null), string.Join(" > ", game.States));
+			Assert.Equal(joined.Key, GameHarness.Main.Player.CurrGame.Key);
+			Assert.True(GameHarness.Main.Player.CurrGame.IsRejoiningGame);
+			Assert.Null(GameHarness.Main.Player.DroppedConnectionGameKey);
+			Assert.Equal(joined.Key, first.Server.FindAccount(key).Game.Key);
+			Assert.True(GameHarness.Main.Player.LastDailyBonusTS > 0);
+			Assert.True(GameHarness.Main.Player.MoneyPrimary > money - joined.Course.EntryFee);
 		}
 	}
 
