@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Reflection;
 using ObvoVan;
 using Xunit;
@@ -89,6 +90,48 @@ public class LoginTests
 			Assert.True(GameHarness.Main.Player.LastDailyBonusTS > 0);
 			Assert.True(GameHarness.Main.Player.MoneyPrimary > money - joined.Course.EntryFee);
 		}
+	}
+
+	[Fact]
+	public void J5_AnOlderVersionTakesTheBadVersionPathMaintenanceAndAServerCloseGoThroughDisconnectToInit()
+	{
+		using (GameHarness first = new GameHarness())
+		{
+			// An older client: refused at Version, the state's bad-version branch (no disconnect state).
+			string version = CatapultConstants.VERSION;
+			CConnectResponse response = CConnectResponse.NONE;
+			try
+			{
+				CatapultConstants.VERSION = "1.0.0";
+				first.RunUntil(() => Gem.FSM.CurrState != null && Gem.FSM.CurrState.Name == "Init");
+				GameHarness.Main.CatapultConnect.SignalCantConnect += r => response = r;
+				Gem.FSM.ChangeState("ConnectCatapult", new ConnectCatapultData());
+				Assert.True(first.RunUntil(() => response != CConnectResponse.NONE));
+			}
+			finally { CatapultConstants.VERSION = version; }
+			Assert.Equal(CConnectResponse.FAIL_BAD_VERSION_CLIENT_OLDER, response);
+			first.RunFrames(2);
+			Assert.Equal("ConnectCatapult", Gem.FSM.CurrState.Name);
+
+			// Signed in, then a Maintenance push; then signed in again, and the server closes.
+			Assert.Equal(new[] { CDisconnectReason.MAINTENANCE }, SignInThen(first, () => first.Server.Push("Maintenance")));
+			Assert.Equal(new[] { CDisconnectReason.FROM_SERVER }, SignInThen(first, first.Server.Stop));
+		}
+	}
+
+	// A new run signs in as a guest, does what is given as soon as it is signed in, and returns the
+	// disconnect reasons the FSM went through until it was back at Init.
+	static List<CDisconnectReason> SignInThen(GameHarness first, System.Action action)
+	{
+		GameHarness game = new GameHarness(first.Server, first.DataPath);
+		game.RunUntil(() => Gem.FSM.CurrState != null && Gem.FSM.CurrState.Name == "Init");
+		Gem.FSM.ChangeState("ConnectCatapult", new ConnectCatapultData());
+		Assert.True(game.RunUntil(() => GameHarness.Main.Player != null && Gem.Catapult.IsConnected));
+		List<CDisconnectReason> reasons = new List<CDisconnectReason>();
+		Gem.FSM.SignalOnStateChanged += (prev, curr) => { if (curr is StateDisconnect) reasons.Add(((StateDisconnect)curr).DisconnectReason); };
+		action();
+		Assert.True(game.RunUntil(() => Gem.FSM.CurrState.Name == "Init" && Gem.FSM.PrevState.Name == "Disconnect"), string.Join(" > ", game.States));
+		return reasons;
 	}
 
 	// StateInit's branch for a valid saved session, once StateInit has read the save (its login screen
