@@ -10,7 +10,7 @@ public class PermissionsManager
 	/// <summary>
 	/// The stored status must equal this exact string for IsGranded to return true.
 	/// </summary>
-	public static string GRANDED = "granded";
+	public static string GRANDED = "granted";
 	public static string DECLINED = "declined";
 
 	private Dictionary<string, string> m_allPermissions;

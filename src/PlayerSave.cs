@@ -32,7 +32,7 @@ public class PlayerSave {
 
 	public string CurrentPromoOfferKey = string.Empty;
 
-	public string FriendKeyToAdd = string.Empty;
+	public string FriendKeyToAdd;
 
 	public bool HasAskedForRemoteNotifications;
 

@@ -113,24 +113,64 @@ public class LoginTests
 			first.RunFrames(2);
 			Assert.Equal("ConnectCatapult", Gem.FSM.CurrState.Name);
 
-			// Signed in, then a Maintenance push; then signed in again, and the server closes.
-			Assert.Equal(new[] { CDisconnectReason.MAINTENANCE }, SignInThen(first, () => first.Server.Push("Maintenance")));
+			// Signed in, then a Maintenance push, handed to the client in that frame (CClient.SimulateEvent,
+			// as its socket does): over the socket it can land in the same frame as the bonus answer, whose
+			// state change the FSM would keep instead. Then signed in again, and the server closes.
+			Assert.Equal(new[] { CDisconnectReason.MAINTENANCE }, SignInThen(first, () => Gem.Catapult.SimulateEvent("Maintenance")));
 			Assert.Equal(new[] { CDisconnectReason.FROM_SERVER }, SignInThen(first, first.Server.Stop));
 		}
 	}
 
-	// A new run signs in as a guest, does what is given as soon as it is signed in, and returns the
+	[Fact]
+	public void J6_FacebookSignInLinkingAGuestAndAFacebookPlayersSessionEachEndInTheirFailureBranch()
+	{
+		using (GameHarness first = new GameHarness())
+		{
+			// Sign-in from the login screen (StateInit's Facebook button): refused, back to Init.
+			first.RunUntil(() => Gem.FSM.CurrState != null && Gem.FSM.CurrState.Name == "Init");
+			Gem.FSM.ChangeState("ConnectFacebook", "ConnectCatapult");
+			Assert.True(first.RunUntil(() => Gem.FSM.CurrState.Name == "Init" && Gem.FSM.PrevState.Name == "ConnectFacebook"));
+			Assert.False(GameHarness.Main.Social.IsLoggedIn);
+			Assert.False(Gem.Catapult.IsConnected);
+
+			// A guest links to Facebook (Settings' button) as soon as signed in, before the game data:
+			// refused, back to the state before it, still connected with the guest's session.
+			Gem.FSM.ChangeState("ConnectCatapult", new ConnectCatapultData());
+			first.RunFrames(1);
+			GameHarness.Main.CatapultConnect.SignalOnPlayer += p => Gem.FSM.ChangeState("LinkToFacebook");
+			Assert.True(first.RunUntil(() => Gem.FSM.PrevState.Name == "LinkToFacebook"), string.Join(" > ", first.States));
+			Assert.Equal("ConnectCatapult", Gem.FSM.CurrState.Name);
+			Assert.Null(DisconnectedManager.NEXT_STATE_NAME);
+			string key = GameHarness.Main.Player.Key;
+			Assert.Equal(key, PlayerSave.Get().UserKey);
+			Assert.True(Gem.Catapult.IsConnected);
+			// No friend waits to be added (StateConnectFacebook sends AddFriend for any key that isn't null).
+			Assert.Null(PlayerSave.Get().FriendKeyToAdd);
+
+			// A Facebook player's saved session: signed in, then the Facebook sign-in is refused while
+			// connected -> LogoutFacebook: disconnected, the session cleared, back to Init.
+			first.Server.FindAccount(key).FacebookID = "fb-1";
+			GameHarness game = new GameHarness(first.Server, first.DataPath);
+			ConnectWithSavedSession(game);
+			Assert.True(game.RunUntil(() => game.States.Contains("LogoutFacebook") && Gem.FSM.CurrState.Name == "Init" && !Gem.Catapult.IsConnected), string.Join(" > ", game.States));
+			Assert.Equal(new[] { "ConnectCatapult", "ConnectFacebook", "LogoutFacebook" }, game.States.GetRange(game.States.IndexOf("ConnectCatapult"), 3));
+			Assert.False(PlayerSave.Get().IsValid);
+		}
+	}
+
+	// A new run signs in as a guest, does what is given once the connection has taken the server's Auth
+	// answer (in that frame, so no answer to the game data can change the state in it), and returns the
 	// disconnect reasons the FSM went through until it was back at Init.
 	static List<CDisconnectReason> SignInThen(GameHarness first, System.Action action)
 	{
 		GameHarness game = new GameHarness(first.Server, first.DataPath);
 		game.RunUntil(() => Gem.FSM.CurrState != null && Gem.FSM.CurrState.Name == "Init");
 		Gem.FSM.ChangeState("ConnectCatapult", new ConnectCatapultData());
-		Assert.True(game.RunUntil(() => GameHarness.Main.Player != null && Gem.Catapult.IsConnected));
+		game.RunFrames(1);
+		Gem.Catapult.SignalOnConnect += r => action();
 		List<CDisconnectReason> reasons = new List<CDisconnectReason>();
 		Gem.FSM.SignalOnStateChanged += (prev, curr) => { if (curr is StateDisconnect) reasons.Add(((StateDisconnect)curr).DisconnectReason); };
-		action();
-		Assert.True(game.RunUntil(() => Gem.FSM.CurrState.Name == "Init" && Gem.FSM.PrevState.Name == "Disconnect"), string.Join(" > ", game.States));
+		Assert.True(game.RunUntil(() => reasons.Count > 0 && Gem.FSM.CurrState.Name == "Init"), string.Join(" > ", game.States));
 		return reasons;
 	}
 
