@@ -42,9 +42,10 @@ public class ConnectionRulesTests
 			Assert.Equal("a value", (string)sent["attachment"]);
 
 			// Server to client: a small frame cut inside its length and its body, then the rest of it
-			// with a second frame bigger than the socket's 1 KiB reads and its first buffer.
+			// with a second frame bigger than the socket's 1 KiB reads and its first buffer, and a small
+			// third one read into that buffer over the second's bytes.
 			string big = string.Concat(Enumerable.Range(0, 120).Select(i => Guid.NewGuid().ToString("N")));
-			byte[] first = Peer.Frame(Envelope("First", "one")), second = Peer.Frame(Envelope("Second", big));
+			byte[] first = Peer.Frame(Envelope("First", "one")), second = Peer.Frame(Envelope("Second", big)), third = Peer.Frame(Envelope("Third", "three"));
 			Assert.True(second.Length > 2048);
 			// Its receive buffer, read to know each piece was taken on its own.
 			CByteBuffer buffer = (CByteBuffer)typeof(TCPSocket).GetField("m_receiveBuffer", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(socket);
@@ -52,11 +53,9 @@ public class ConnectionRulesTests
 			Assert.True(game.RunUntil(() => buffer.Length == 2));
 			server.Write(first, 2, 6);
 			Assert.True(game.RunUntil(() => buffer.Length == 4));
-			server.Write(first.Skip(8).Concat(second).ToArray());
-			Assert.True(game.RunUntil(() => { socket.Update(); return received.Count == 2; }));
-			Assert.Equal(new[] { "First", "Second" }, received.Select(e => e.Event));
-			Assert.Equal("one", received[0].Attachment);
-			Assert.Equal(big, received[1].Attachment);
+			server.Write(first.Skip(8).Concat(second).Concat(third).ToArray());
+			Assert.True(game.RunUntil(() => { socket.Update(); return received.Count == 3; }));
+			Assert.Equal(new object[] { "one", big, "three" }, received.Select(e => e.Attachment));
 			socket.Destroy();
 		}
 	}
