@@ -1,6 +1,6 @@
 // The program's start: does what the engine does with the boot scene (a GameObject with Gem, whose
-// RequireComponents add CClient, SoundManager, SceneController and FSM, and one with Main, kept with
-// it across scenes), marks the "Login" scene loaded, then runs the engine stand-in's frame loop until
+// RequireComponents add CClient, SoundManager, SceneController and FSM, and one with Main and its
+// MainSounds, kept with it across scenes; the sounds' clips are engine assets, left empty), marks the "Login" scene loaded, then runs the engine stand-in's frame loop until
 // Application.Quit, or until the limit given on the command line: --frames N or --seconds S.
 using System;
 using System.Diagnostics;
@@ -39,7 +39,7 @@ namespace Example
 			UnityEngine.Debug.Log("[Start] Frame loop ended after " + clock.Elapsed.TotalSeconds.ToString("0.0") + " s");
 		}
 
-		/// <summary>The boot scene: "Login" loaded, Gem's object, and Main's object kept with it.</summary>
+		/// <summary>The boot scene: "Login" loaded, Gem's object, and Main's object (with MainSounds) kept with it.</summary>
 		public static void Boot()
 		{
 			EngineLoop.SetLoadedLevel("Login");
@@ -47,6 +47,7 @@ namespace Example
 			gem.AddComponent<Gem>();
 			GameObject main = new GameObject("Main");
 			main.transform.SetParent(gem.transform);
+			main.AddComponent<MainSounds>();
 			main.AddComponent<global::Main>();
 		}
 	}

@@ -63,6 +63,19 @@ public sealed class GameHarness : IDisposable
 		Assert.True(RunUntil(() => States.Contains("GetGameData") && Main.Player != null && Gem.LocalDB.GetByLocation<Course>("Course.").Count > 0), "guest login: " + string.Join(" > ", States));
 	}
 
+	/// <summary>
+	/// J2's login for a player who has played the tutorial, ending on the Home scene. The scenes' screens aren't
+	/// written: Main's scene handler would find none there and go to Error and Disconnect, so the tests stand in
+	/// for the screens: the handler is unhooked and they drive the states themselves.
+	/// </summary>
+	public void LoginToHome()
+	{
+		Gem.Scene.SignalOnSceneLoaded -= Main.OnSceneLoaded;
+		PlayerSave.Get().HasPlayedTuto = true;
+		LoginAsGuest();
+		Assert.True(RunUntil(() => Application.loadedLevelName == "Home"), string.Join(" > ", States));
+	}
+
 	public void Dispose()
 	{
 		EngineLoop.Reset();

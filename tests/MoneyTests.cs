@@ -10,32 +10,6 @@ public class MoneyTests
 {
 	static Player Player { get { return GameHarness.Main.Player; } }
 
-	/// <summary>
-	/// J2's guest login for a player who has played the tutorial, with the Home scene marked loaded: moving
-	/// on to Home is then no scene change, so the game stays connected (the Home screen isn't written).
-	/// </summary>
-	public static void LoginAtHome(GameHarness game)
-	{
-		game.RunUntil(() => Gem.FSM.CurrState != null && Gem.FSM.CurrState.Name == "Init");
-		EngineLoop.SetLoadedLevel("Home");
-		PlayerSave.Get().HasPlayedTuto = true;
-		game.LoginAsGuest();
-		Assert.True(game.RunUntil(() => game.States.Contains("GetGameData") && (bool)Field(Gem.FSM.CurrState, "m_gotDailyBonus")));
-	}
-
-	/// <summary>Calls a state's private handler, as the screen's signal would.</summary>
-	public static object Call(object target, string handler, params object[] args)
-	{
-		return target.GetType().GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(target, args);
-	}
-
-	static object Field(object target, string name, object value = null)
-	{
-		FieldInfo field = target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic);
-		if (value != null) field.SetValue(target, value);
-		return field.GetValue(target);
-	}
-
 	/// <summary>Runs the body on Android, the platform whose store the game sets up.</summary>
 	static void OnAndroid(System.Action body)
 	{
@@ -77,16 +51,16 @@ public class MoneyTests
 	{
 		using (GameHarness game = new GameHarness())
 		{
-			LoginAtHome(game);
+			game.LoginToHome();
 			StateBalls balls = Gem.FSM.GetState<StateBalls>();
 			Assert.Equal(500, Player.MoneyPrimary);
 
-			Call(balls, "_onTryBuyInGameProduct", Product("UpgradePower105"));
+			StateHooks.Call(balls, "_onTryBuyInGameProduct", Product("UpgradePower105"));
 			Assert.True(game.RunUntil(() => Player.HasPurchasedInGameItem("InGameProduct.UpgradePower105")));
 			Assert.Equal(300, Player.MoneyPrimary);
 			Assert.Equal(1050, Player.PlayerBall.MaxPowerPCI);
 
-			Call(balls, "_onTryBuyInGameProduct", Product("UpgradePower110"));
+			StateHooks.Call(balls, "_onTryBuyInGameProduct", Product("UpgradePower110"));
 			StateShop shop = Gem.FSM.GetState<StateShop>();
 			Assert.Equal(MoneyType.PRIMARY, shop.MoneyTypeNeed);
 			Assert.Equal(400, shop.MoneyNeed);
@@ -101,15 +75,15 @@ public class MoneyTests
 	{
 		using (GameHarness game = new GameHarness())
 		{
-			LoginAtHome(game);
+			game.LoginToHome();
 			StateBalls balls = Gem.FSM.GetState<StateBalls>();
-			Call(balls, "_onTryBuyInGameProduct", Product("SkinGreen"));
+			StateHooks.Call(balls, "_onTryBuyInGameProduct", Product("SkinGreen"));
 			Assert.True(game.RunUntil(() => Player.HasPurchasedInGameItem("InGameProduct.SkinGreen")));
-			Call(balls, "_onTryBuyInGameProduct", Product("SkinGold"));
+			StateHooks.Call(balls, "_onTryBuyInGameProduct", Product("SkinGold"));
 			Assert.True(game.RunUntil(() => Player.HasPurchasedInGameItem("InGameProduct.SkinGold")));
 			Assert.Equal("InGameProduct.SkinGold", Player.PlayerBall.CurrBallGraphicsKey);
 
-			Call(balls, "_onSelectBallSkin", Product("SkinGreen"));
+			StateHooks.Call(balls, "_onSelectBallSkin", Product("SkinGreen"));
 			Assert.True(game.RunUntil(() => Player.PlayerBall.CurrBallGraphicsKey == "InGameProduct.SkinGreen"));
 			Assert.Same(Product("SkinGreen"), Player.PlayerBall.Graphics);
 			Assert.Equal("InGameProduct.SkinGreen", game.Server.FindAccount(Player.Key).BallKey);
@@ -123,7 +97,7 @@ public class MoneyTests
 		{
 			using (GameHarness game = new GameHarness())
 			{
-				LoginAtHome(game);
+				game.LoginToHome();
 				PurchaseManager store = GameHarness.Main.Purchase;
 				Assert.IsType<PurchaseManagerAndroid>(store);
 				Assert.True(game.RunUntil(() => store.IsInited));
@@ -156,7 +130,7 @@ public class MoneyTests
 		{
 			using (GameHarness game = new GameHarness())
 			{
-				LoginAtHome(game);
+				game.LoginToHome();
 				PlayerSave save = PlayerSave.Get();
 				NotifyNewPromotionDTO promotion = GameHarness.Main.CatapultPromotion.CommercialPromotion;
 				Assert.Equal("Promotion.Starter", promotion.Key);
@@ -164,13 +138,13 @@ public class MoneyTests
 				Assert.False(save.HasSeenPromoOffer);
 
 				StateHome home = Gem.FSM.GetState<StateHome>();
-				Assert.True((bool)Field(home, "m_shouldShowBonus"));
-				Field(home, "m_homeUIController", HomeScreenWithGift());
-				Call(home, "_onGetDailyGift");
+				Assert.True(StateHooks.Field<bool>(home, "m_shouldShowBonus"));
+				StateHooks.SetField(home, "m_homeUIController", HomeScreenWithGift());
+				StateHooks.Call(home, "_onGetDailyGift");
 				Assert.True(game.RunUntil(() => save.NumGetDailyBonus == 1));
 				Assert.Equal(700, Player.MoneyPrimary);
 				Assert.Equal(6, Player.MoneySecondary);
-				Assert.False((bool)Field(home, "m_shouldShowBonus"));
+				Assert.False(StateHooks.Field<bool>(home, "m_shouldShowBonus"));
 
 				Assert.True(game.RunUntil(() => GameHarness.Main.Purchase.IsInited));
 				AndroidInAppPurchaseManager.PayNextPurchaseForTest();
@@ -243,9 +217,9 @@ public class MoneyTests
 
 		// StateBalls sorts the upgrades it offers by their value, and by key where there is none.
 		StateBalls balls = new StateBalls();
-		Assert.Equal(-1, (int)Call(balls, "_sortByKey", power95, power105));
-		Assert.Equal(1, (int)Call(balls, "_sortByKey", power105, power95));
-		Assert.Equal(-1, (int)Call(balls, "_sortByKey", powerA, powerB));
-		Assert.Equal(1, (int)Call(balls, "_sortByKey", powerB, powerA));
+		Assert.Equal(-1, (int)StateHooks.Call(balls, "_sortByKey", power95, power105));
+		Assert.Equal(1, (int)StateHooks.Call(balls, "_sortByKey", power105, power95));
+		Assert.Equal(-1, (int)StateHooks.Call(balls, "_sortByKey", powerA, powerB));
+		Assert.Equal(1, (int)StateHooks.Call(balls, "_sortByKey", powerB, powerA));
 	}
 }

@@ -88,8 +88,7 @@ public class PlayRulesTests
 		using (GameHarness game = new GameHarness())
 		{
 			files.Write("grass", TempLevels.Grass(3, 4));
-			PlayTests.LoginToHome(game);
-			PlayTests.WithSounds();
+			game.LoginToHome();
 			// The games are loaded first: ending a level hands on to DetermineNextState, which the frames would run.
 			Game two = Loaded(game, GameType.ONE_V_ONE, 2, 2), tie = Loaded(game, GameType.ONE_V_ONE, 2, 2);
 			Game four = Loaded(game, GameType.ONE_V_THREE, 4, 2), tieBreak = Loaded(game, GameType.ONE_V_THREE, 4, 1, "grass");

@@ -130,15 +130,6 @@ public class PlayTests
 		Gem.Scene.SignalOnSceneLoaded -= GameHarness.Main.OnSceneLoaded;
 	}
 
-	/// <summary>
-	/// The boot scene's MainSounds component on Main's object (its clips are engine assets): the start doesn't add it,
-	/// and Main reads it once at its start, so the test puts it there.
-	/// </summary>
-	internal static void WithSounds()
-	{
-		typeof(global::Main).GetProperty("MainSounds").SetValue(GameHarness.Main, GameHarness.Main.gameObject.AddComponent<MainSounds>());
-	}
-
 	/// <summary>The ball prefab's parts the game's code uses (the prefab is an engine asset), given to a player.</summary>
 	internal static Ball GiveBall(GamePlayer player, float x, float y)
 	{
@@ -150,15 +141,6 @@ public class PlayTests
 		player.Ball = ball;
 		ball.BallTransform.localPosition = new Vector3(x, y, player.IsMainPlayer ? 4f : 3f);
 		return ball;
-	}
-
-	/// <summary>Signs in as a guest who has played the tutorial, on no screens: the flow ends on the (empty) Home scene.</summary>
-	internal static void LoginToHome(GameHarness game)
-	{
-		WithoutScreens();
-		PlayerSave.Get().HasPlayedTuto = true;
-		game.LoginAsGuest();
-		Assert.True(game.RunUntil(() => Application.loadedLevelName == "Home"), string.Join(" > ", game.States));
 	}
 
 	[Fact]
@@ -223,7 +205,7 @@ public class PlayTests
 		using (TempLevels files = new TempLevels("miami_1", "miami_2", "miami_3", "miami_4", "tiebreak_1"))
 		using (GameHarness game = new GameHarness())
 		{
-			LoginToHome(game);
+			game.LoginToHome();
 			Player player = GameHarness.Main.Player;
 
 			// The course screen's play button: a new game on the server, its levels loaded, the Game scene.
@@ -288,7 +270,7 @@ public class PlayTests
 		{
 			// The AI course's levels are the ones the AI has target areas for: 25 x 40 grass tiles of 4 units.
 			foreach (string name in new[] { "Level1", "Level2", "Level175" }) files.Write(name, TempLevels.Grass(25, 40));
-			LoginToHome(game);
+			game.LoginToHome();
 			Player player = GameHarness.Main.Player;
 			player.FindServerGame(Gem.LocalDB.Get<Course>("Course.Rio"));
 			Assert.True(game.RunUntil(() => player.CurrGame != null && player.CurrGame.TieBreakLevel != null && Application.loadedLevelName == "Game"));
@@ -327,7 +309,7 @@ public class PlayTests
 		using (TempLevels files = new TempLevels("paris_1"))
 		using (GameHarness game = new GameHarness())
 		{
-			LoginToHome(game);
+			game.LoginToHome();
 			Player player = GameHarness.Main.Player;
 
 			// A one-level game for four, no tie-break level chosen, as the server hands it; the program loads and plays it.
@@ -364,7 +346,7 @@ public class PlayTests
 		using (GameHarness game = new GameHarness())
 		{
 			foreach (string name in new[] { "miami_1", "miami_2", "miami_3", "miami_4", "tiebreak_1" }) files.Write(name, TempLevels.Grass(3, 4));
-			LoginToHome(game);
+			game.LoginToHome();
 			string key = GameHarness.Main.Player.Key;
 			GameHarness.Main.Player.FindServerGame(Gem.LocalDB.Get<Course>("Course.Miami"));
 			Assert.True(game.RunUntil(() => GameHarness.Main.Player.CurrGame != null));

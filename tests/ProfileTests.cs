@@ -7,93 +7,6 @@ using ObvoVan;
 using UnityEngine;
 using Xunit;
 
-/// <summary>
-/// Drives a state's private handlers the way its screen's buttons and the state's Begin would: the
-/// screens are engine scenes, not written here.
-/// </summary>
-static class StateHooks
-{
-	const BindingFlags ALL = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-
-	public static object Call(object target, string method, params object[] args)
-	{
-		return target.GetType().GetMethod(method, ALL).Invoke(target, args);
-	}
-
-	/// <summary>Adds target's private handler to source's event, as the state's Begin does.</summary>
-	public static void Listen(object source, string eventName, object target, string handler)
-	{
-		EventInfo e = source.GetType().GetEvent(eventName, ALL);
-		e.AddMethod.Invoke(source, new object[] { Delegate.CreateDelegate(e.EventHandlerType, target, handler) });
-	}
-
-	public static T Field<T>(object target, string name)
-	{
-		return (T)target.GetType().GetField(name, ALL).GetValue(target);
-	}
-
-	public static void SetField(object target, string name, object value)
-	{
-		target.GetType().GetField(name, ALL).SetValue(target, value);
-	}
-
-	/// <summary>
-	/// A screen object as its engine scene would hold it (the scenes aren't written here): T on its own object and each
-	/// component or object field T declares on a child object, filled the same way down to the depth; Awake runs once all are set.
-	/// </summary>
-	public static T Screen<T>(int depth = 3) where T : Component
-	{
-		T screen = (T)Make(typeof(T), depth, null);
-		screen.gameObject.SetActive(true);
-		return screen;
-	}
-
-	static Component Make(Type type, int depth, Transform parent)
-	{
-		GameObject go = new GameObject(type.Name);
-		go.SetActive(parent != null);
-		go.transform.SetParent(parent);
-		Component c = go.AddComponent(type);
-		foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
-		{
-			if (depth == 0 || f.GetValue(c) != null) continue;
-			if (typeof(Component).IsAssignableFrom(f.FieldType)) f.SetValue(c, Make(f.FieldType, depth - 1, go.transform));
-			else if (f.FieldType == typeof(GameObject)) f.SetValue(c, Make(typeof(Transform), 0, go.transform).gameObject);
-		}
-		return c;
-	}
-
-	/// <summary>A push of the game server to every signed-in client, with the attachment's class name.</summary>
-	public static void Push(GameHarness game, string eventName, string className, JObject attachment)
-	{
-		attachment["class"] = "com.obvovan.microgolfmulti.server." + className;
-		game.Server.Push("com.obvovan.microgolfmulti.server.event." + eventName, attachment);
-	}
-
-	/// <summary>
-	/// J2's login, staying connected: after it the game goes on to its next scene (tutorial or Home), an engine scene not
-	/// written here, whose absence sends it to Error and Disconnect. As after a reconnect, the test names the scene to
-	/// go back to: the Login scene already loaded, so no scene change follows. Then adds the boot scene's sounds
-	/// component on Main's object (the start adds none), which the states' click sounds read.
-	/// </summary>
-	public static void LoginAndStay(GameHarness game)
-	{
-		PlayerSave.Get().HasPlayedTuto = true;
-		DisconnectedManager.NEXT_SCENE_NAME = "Login";
-		try
-		{
-			game.LoginAsGuest();
-			StateGetGameData state = Gem.FSM.GetState<StateGetGameData>();
-			Assert.True(game.RunUntil(() => Field<bool>(state, "m_gotDailyBonus")));
-		}
-		finally
-		{
-			DisconnectedManager.Clear();
-		}
-		typeof(Main).GetProperty("MainSounds").SetValue(GameHarness.Main, GameHarness.Main.gameObject.AddComponent<MainSounds>());
-	}
-}
-
 public class ProfileTests
 {
 	[Fact]
@@ -101,7 +14,7 @@ public class ProfileTests
 	{
 		using (GameHarness game = new GameHarness())
 		{
-			StateHooks.LoginAndStay(game);
+			game.LoginToHome();
 			Player player = GameHarness.Main.Player;
 			StateAchievements state = Gem.FSM.GetState<StateAchievements>();
 			StateHooks.Listen(player.Achievements, "SignalOnRedeemAchievement", state, "_onRedeemAchievement");
@@ -132,7 +45,7 @@ public class ProfileTests
 	{
 		using (GameHarness game = new GameHarness())
 		{
-			StateHooks.LoginAndStay(game);
+			game.LoginToHome();
 			Player player = GameHarness.Main.Player;
 			Assert.Equal(1, player.CurrLevel);
 			JObject stats = JObject.Parse("{class:'com.obvovan.microgolfmulti.server.model.user.PlayerStats',totalMoneyPrimaryWon:40,stats1v1:{numGames:3,numFinalPositions:[2,1]}}");
@@ -163,7 +76,7 @@ public class ProfileTests
 	{
 		using (GameHarness game = new GameHarness())
 		{
-			StateHooks.LoginAndStay(game);
+			game.LoginToHome();
 			Player player = GameHarness.Main.Player;
 			List<string> keys = new List<string>();
 			foreach (object[] p in new[] { new object[] { "Ann", 900, 300, "FR" }, new object[] { "Bob", 100, 0, "US" }, new object[] { "Cid", 700, 5000, "US" } })

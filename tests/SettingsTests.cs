@@ -122,7 +122,7 @@ public class SettingsTests
 	{
 		using (GameHarness game = new GameHarness())
 		{
-			StateHooks.LoginAndStay(game);
+			game.LoginToHome();
 			StateSettings settings = Gem.FSM.GetState<StateSettings>();
 			StateHooks.Call(settings, "_onClickMusic", false);
 			StateHooks.Call(settings, "_onClickSounds", false);
@@ -194,7 +194,7 @@ public class SettingsTests
 		using (new FrenchResources("fr-FR"))
 		using (GameHarness game = new GameHarness())
 		{
-			StateHooks.LoginAndStay(game);
+			game.LoginToHome();
 			Assert.Equal("fr", GameHarness.Main.Lang);
 			Assert.Equal("FR", GameHarness.Main.Country);
 			Assert.Equal(FrenchResources.FRENCH_TITLE, Gem.Localise.Get(LocaliseConstants.NOTIFICATION_DAILYBONUS_TITLE));
@@ -244,7 +244,7 @@ public class SettingsTests
 			using (AnalyticsListener analytics = new AnalyticsListener())
 			using (GameHarness game = new GameHarness())
 			{
-				StateHooks.LoginAndStay(game);
+				game.LoginToHome();
 				string uid = PlayerSave.Get().TrackingUID;
 				Assert.True(game.RunUntil(() => analytics.Find(uid, "golfchall_login") != null && analytics.Find(uid, "cp_load") != null));
 				string login = analytics.Find(uid, "golfchall_login");

@@ -52,7 +52,7 @@ public class SocialTests
 	{
 		using (GameHarness game = new GameHarness())
 		{
-			MoneyTests.LoginAtHome(game);
+			game.LoginToHome();
 			Friend other = new Friend(game);
 			other.Listen("user.AddFriend");
 			PlayerFriends friends = Player.Friends;
@@ -104,7 +104,7 @@ public class SocialTests
 	{
 		using (GameHarness game = new GameHarness())
 		{
-			MoneyTests.LoginAtHome(game);
+			game.LoginToHome();
 			Friend other = new Friend(game);
 			other.Listen("game.notify.NotifyInvitedGame");
 			other.Listen("game.notify.NotifyInvitedGameRefusal");
