@@ -24,9 +24,6 @@ public static class ColourUtil
 	/// </summary>
 	public static Color Blend(Color from, Color to, float amount)
 	{
-		return new Color(from.r + (to.r - from.r) * amount,
-		                 from.g + (to.g - from.g) * amount,
-		                 from.b + (to.b - from.b) * amount,
-		                 from.a + (to.a - from.a) * amount);
+		return Color.Lerp(from, to, amount);
 	}
 }

@@ -8,8 +8,8 @@ public class AndroidDialog : UnionAssets.FLE.EventDispatcher
 {
 	public static AndroidDialog Last { get; private set; }
 
-	public string title { get; private set; }
-	public string message { get; private set; }
+	public string title { get; protected set; }
+	public string message { get; protected set; }
 
 	public static AndroidDialog Create(string title, string message, string yes, string no)
 	{
@@ -28,12 +28,11 @@ public class AndroidDialog : UnionAssets.FLE.EventDispatcher
 	}
 }
 
-public class AndroidRateUsPopUp : UnionAssets.FLE.EventDispatcher
+/// <summary>A dialog that also keeps the store page's url; it answers RATED, REMIND or DECLINED through Answer.</summary>
+public class AndroidRateUsPopUp : AndroidDialog
 {
-	public static AndroidRateUsPopUp Last { get; private set; }
+	public static new AndroidRateUsPopUp Last { get; private set; }
 
-	public string title { get; private set; }
-	public string message { get; private set; }
 	public string url { get; private set; }
 
 	public static AndroidRateUsPopUp Create(string title, string message, string url, string yes, string later, string no)
@@ -44,13 +43,6 @@ public class AndroidRateUsPopUp : UnionAssets.FLE.EventDispatcher
 		popup.url = url;
 		Last = popup;
 		return popup;
-	}
-
-	/// <summary>For tests: the player picks result (RATED, REMIND or DECLINED); the popup answers and closes.</summary>
-	public void Answer(AndroidDialogResult result)
-	{
-		dispatch("complete", result);
-		Destroy(gameObject);
 	}
 }
 
