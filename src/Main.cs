@@ -1169,24 +1169,28 @@ public class Main : MonoBehaviour
 			ObvoVan.Gem.SoundManager.MusicVol = 0f;
 
 			PlayerSave.Get().MusicOn = false;
+			PlayerSave.Get().Save();
 		}
 		else if (type == MenuBtnType.MUSIC_OFF)
 		{
 			ObvoVan.Gem.SoundManager.MusicVol = 1f;
 
 			PlayerSave.Get().MusicOn = true;
+			PlayerSave.Get().Save();
 		}
 		else if (type == MenuBtnType.SOUND_ON)
 		{
 			ObvoVan.Gem.SoundManager.SFXVol = 0f;
 
 			PlayerSave.Get().SoundOn = false;
+			PlayerSave.Get().Save();
 		}
 		else if (type == MenuBtnType.SOUND_OFF)
 		{
 			ObvoVan.Gem.SoundManager.SFXVol = 1f;
 
 			PlayerSave.Get().SoundOn = true;
+			PlayerSave.Get().Save();
 		}
 
 		// Chat

@@ -84,6 +84,7 @@ public class PurchaseCatapultConnection
 		{
 			player.NumPrimaryMoneyWinToAnimate = 0; 
 			player.NumSecondaryMoneyWinToAnimate = 0;
+			Main.instance.ManageRaycasts(true);
 		}
 		else
 		{

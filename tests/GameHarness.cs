@@ -76,6 +76,19 @@ public sealed class GameHarness : IDisposable
 		Assert.True(RunUntil(() => Application.loadedLevelName == "Home"), string.Join(" > ", States));
 	}
 
+	/// <summary>
+	/// StateInit's branch for a valid saved session, once StateInit has read the save (its login screen
+	/// isn't written); a token given replaces the saved one in memory only.
+	/// </summary>
+	public void ConnectWithSavedSession(string token = null)
+	{
+		Assert.True(RunUntil(() => Main.SessionNum != -1));
+		PlayerSave save = PlayerSave.Get();
+		Assert.True(save.IsValid);
+		if (token != null) save.SessionToken = token;
+		Gem.FSM.ChangeState("ConnectCatapult", new ConnectCatapultData { PlayerSave = save });
+	}
+
 	public void Dispose()
 	{
 		EngineLoop.Reset();

@@ -32,9 +32,12 @@ public class LoginTests
 			GameHarness game = new GameHarness(first.Server, first.DataPath);
 			CConnectResponse refused = CConnectResponse.NONE;
 			GameHarness.Main.CatapultConnect.SignalCantConnect += r => refused = r;
-			ConnectWithSavedSession(game, "not-issued");
+			game.ConnectWithSavedSession("not-issued");
+			LoginUIController login = StateHooks.Screen<LoginUIController>();
+			GameHarness.Main.CurrUIController = login;
 			Assert.True(game.RunUntil(() => refused != CConnectResponse.NONE));
 			Assert.Equal(CConnectResponse.FAIL_USER_COULDNT_AUTH_INVALID_CREDS, refused);
+			Assert.EndsWith("Player ID: " + first.Server.FindAccount(key).GolfUID, login.TxtInfo.text);
 			game.RunFrames(2);
 			Assert.Equal("ConnectCatapult", Gem.FSM.CurrState.Name);
 			Assert.Null(GameHarness.Main.Player);
@@ -42,7 +45,7 @@ public class LoginTests
 
 			// The saved session as issued: accepted as the same player.
 			game = new GameHarness(first.Server, first.DataPath);
-			ConnectWithSavedSession(game);
+			game.ConnectWithSavedSession();
 			Assert.True(game.RunUntil(() => game.States.Contains("GetGameData")), string.Join(" > ", game.States));
 			Assert.Equal(key, GameHarness.Main.Player.Key);
 			Assert.Equal(first.Server.FindAccount(key).Token, PlayerSave.Get().SessionToken);
@@ -81,7 +84,7 @@ public class LoginTests
 			// the player has the bonus.
 			GameHarness game = new GameHarness(first.Server, first.DataPath);
 			Assert.True(game.RunUntil(() => first.Server.FindAccount(key).DroppedGameKey == joined.Key));
-			ConnectWithSavedSession(game);
+			game.ConnectWithSavedSession();
 			Assert.True(game.RunUntil(() => GameHarness.Main.Player != null && GameHarness.Main.Player.CurrGame != null), string.Join(" > ", game.States));
 			Assert.Equal(joined.Key, GameHarness.Main.Player.CurrGame.Key);
 			Assert.True(GameHarness.Main.Player.CurrGame.IsRejoiningGame);
@@ -151,7 +154,7 @@ public class LoginTests
 			// connected -> LogoutFacebook: disconnected, the session cleared, back to Init.
 			first.Server.FindAccount(key).FacebookID = "fb-1";
 			GameHarness game = new GameHarness(first.Server, first.DataPath);
-			ConnectWithSavedSession(game);
+			game.ConnectWithSavedSession();
 			Assert.True(game.RunUntil(() => game.States.Contains("LogoutFacebook") && Gem.FSM.CurrState.Name == "Init" && !Gem.Catapult.IsConnected), string.Join(" > ", game.States));
 			Assert.Equal(new[] { "ConnectCatapult", "ConnectFacebook", "LogoutFacebook" }, game.States.GetRange(game.States.IndexOf("ConnectCatapult"), 3));
 			Assert.False(PlayerSave.Get().IsValid);
@@ -172,16 +175,5 @@ public class LoginTests
 		Gem.FSM.SignalOnStateChanged += (prev, curr) => { if (curr is StateDisconnect) reasons.Add(((StateDisconnect)curr).DisconnectReason); };
 		Assert.True(game.RunUntil(() => reasons.Count > 0 && Gem.FSM.CurrState.Name == "Init"), string.Join(" > ", game.States));
 		return reasons;
-	}
-
-	// StateInit's branch for a valid saved session, once StateInit has read the save (its login screen
-	// isn't written); a token given replaces the saved one in memory only.
-	static void ConnectWithSavedSession(GameHarness game, string token = null)
-	{
-		Assert.True(game.RunUntil(() => GameHarness.Main.SessionNum != -1));
-		PlayerSave save = PlayerSave.Get();
-		Assert.True(save.IsValid);
-		if (token != null) save.SessionToken = token;
-		Gem.FSM.ChangeState("ConnectCatapult", new ConnectCatapultData { PlayerSave = save });
 	}
 }

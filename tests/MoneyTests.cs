@@ -1,5 +1,6 @@
 // J7-J10 (balls, shop, store, bonus and promotions) through the game's own states and connections, and
 // the money and product rules they rest on.
+using System.Collections.Generic;
 using System.Reflection;
 using ObvoVan;
 using UnityEngine;
@@ -87,11 +88,15 @@ public class MoneyTests
 			Assert.True(game.RunUntil(() => Player.PlayerBall.CurrBallGraphicsKey == "InGameProduct.SkinGreen"));
 			Assert.Same(Product("SkinGreen"), Player.PlayerBall.Graphics);
 			Assert.Equal("InGameProduct.SkinGreen", game.Server.FindAccount(Player.Key).BallKey);
+
+			// The ball the account starts with is owned: the player can go back to it.
+			StateHooks.Call(balls, "_onSelectBallSkin", Product("DefaultBallGraphics"));
+			Assert.True(game.RunUntil(() => Player.PlayerBall.CurrBallGraphicsKey == "InGameProduct.DefaultBallGraphics"));
 		}
 	}
 
 	[Fact]
-	public void J9_AStorePurchaseFailsUnpaidThenPaidIsVerifiedAndCreditsTheCoins()
+	public void J9_AStorePurchaseFailsUnpaidThenPaidIsVerifiedAndCreditsTheCoinsOnce()
 	{
 		OnAndroid(() =>
 		{
@@ -105,6 +110,9 @@ public class MoneyTests
 				store.SignalTransactionFailed += () => failures++;
 				StoreProduct verified = null;
 				Player.SignalOnVerifiedStorePurchase += product => verified = product;
+				List<VerifyPurchaseDTO> toVerify = StateHooks.Field<List<VerifyPurchaseDTO>>(store, "m_purchasesToVerify");
+				VerifyPurchaseDTO sent = null;
+				store.SignalTransactionSucceeded += () => sent = toVerify[0];
 
 				store.BuyItem("coins_small");
 				Assert.True(game.RunUntil(() => failures == 1 && !store.IsInPurchaseProcess));
@@ -119,12 +127,20 @@ public class MoneyTests
 				Assert.Equal(1500, Player.MoneyPrimary);
 				Assert.Equal(1500, game.Server.FindAccount(Player.Key).MoneyPrimary);
 				Assert.Equal(1, failures);
+
+				// The same transaction verified again (the shop blocks input until it is answered): refused, nothing credited.
+				StateHooks.Call(Gem.FSM.GetState<StateShop>(), "_onTransactionSucceeded");
+				Assert.False(GameHarness.Main.AreRaycastsActive);
+				toVerify.Add(sent);
+				Assert.True(game.RunUntil(() => GameHarness.Main.AreRaycastsActive));
+				Assert.Equal(1500, Player.MoneyPrimary);
+				Assert.Equal(1500, game.Server.FindAccount(Player.Key).MoneyPrimary);
 			}
 		});
 	}
 
 	[Fact]
-	public void J10_TheDailyGiftAddsTheBonusAndThePromotionIsSavedAndItsPackBought()
+	public void J10_TheDailyGiftAddsTheBonusAndThePromotionIsSavedAndItsPackBoughtOnce()
 	{
 		OnAndroid(() =>
 		{
@@ -153,6 +169,12 @@ public class MoneyTests
 				Assert.Equal(1700, Player.MoneyPrimary);
 				Assert.Equal(11, Player.MoneySecondary);
 				Assert.True(Player.HasPurchasedInGameItem("InGameProduct.SkinGreen"));
+
+				// Next run: the bought pack comes back in the player's pack list, so it isn't offered again.
+				GameHarness next = new GameHarness(game.Server, game.DataPath);
+				next.ConnectWithSavedSession();
+				Assert.True(next.RunUntil(() => Player != null && Player.PurchasedPackItems.Count > 0));
+				Assert.True(Player.HasPurchasedPromoItem("Promotion.Starter"));
 			}
 		});
 	}

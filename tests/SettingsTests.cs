@@ -129,6 +129,8 @@ public class SettingsTests
 			PlayerSave saved = Gem.Save.LoadObject<PlayerSave>(PlayerSave.FILE_NAME);
 			Assert.Equal(new[] { 0f, 0f }, new[] { Gem.SoundManager.MusicVol, Gem.SoundManager.SFXVol });
 			Assert.False(saved.MusicOn || saved.SoundOn);
+			StateHooks.Call(GameHarness.Main, "_onMenuBtnClick", MenuBtnType.MUSIC_OFF);
+			Assert.True(Gem.Save.LoadObject<PlayerSave>(PlayerSave.FILE_NAME).MusicOn);
 
 			StateHooks.Call(settings, "_onClickNotifications", true);
 			AndroidNotificationBuilder reminder = SA_Singleton<AndroidNotificationManager>.instance.LoadPendingNotifications(false).Single();

@@ -3,6 +3,7 @@
 using System.Collections.Generic;
 using ObvoVan;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 public class SocialTests
@@ -73,9 +74,15 @@ public class SocialTests
 
 			UserDTO added = null;
 			friends.SignalOnAddFriend += friend => added = friend;
+			// The players' room after a game adds its opponent this way, and says so.
+			PlayersRoomUIController room = new GameObject("Players' room").AddComponent<PlayersRoomUIController>();
+			room.UIMessageInfo = StateHooks.Screen<UIMessageDisplayer>();
+			StateHooks.SetField(room, "m_btnInviteFriend", new GameObject("Add friend").AddComponent<Button>());
+			friends.SignalOnAddFriend += friend => StateHooks.Call(room, "_onCheckAddFriend", friend);
 			friends.AddFriend(found.Key);
 			Assert.True(game.RunUntil(() => added != null && other.Received.ContainsKey("user.AddFriend")));
 			Assert.Same(found, added);
+			Assert.StartsWith(PlayerNicknameUtil.GetNicknameForDisplay(added) + " ", room.UIMessageInfo.TxtInfo.text);
 			Assert.True(friends.HasFriend(other.Key));
 			Assert.Equal(Player.Key, ((UserDTO)other.Received["user.AddFriend"]).Key);
 			Assert.Equal(new[] { other.Key }, game.Server.FindAccount(Player.Key).Friends);

@@ -183,21 +183,24 @@ namespace StandInServer
                 {
                     string productID = S(att, "productID");
                     JObject sp = Section("storeProducts").FirstOrDefault(x => (string)x["productID"] == productID);
-                    if (sp == null) { c.Fail(dto, CANT_FIND_ENTITY, "No such store product: " + productID); break; }
-                    long amount = (long)sp["amount"] + (long)sp["bonusAmount"];
+                    // TransactionStatusType: 1 COMPLETED, 5 FAILED_ALREADY_PURCHASED, 6 FAILED_UNVERIFIABLE; each transaction is credited once.
+                    int status = sp == null ? 6 : !m_creditedTransactions.Add(S(att, "transactionID")) ? 5 : 1;
+                    int type = status == 1 ? (int)sp["type"] : 0;  // a refused transaction credits nothing
+                    long amount = type == 0 ? 0 : (long)sp["amount"] + (long)sp["bonusAmount"];
                     JArray items = new JArray();
-                    if ((int)sp["type"] == 1) a.MoneyPrimary += amount;
-                    else if ((int)sp["type"] == 2) a.MoneySecondary += amount;
+                    if (type == 1) a.MoneyPrimary += amount;
+                    else if (type == 2) a.MoneySecondary += amount;
                     JObject promo = m_data["promotion"] as JObject;
-                    if ((int)sp["type"] == 3 && promo != null && (string)promo["storeProductID"] == productID)
+                    if (type == 3 && promo != null && (string)promo["storeProductID"] == productID)
                     {
+                        a.Packs.Add((string)promo["key"]);
                         a.MoneyPrimary += (long)promo["primaryMoney"];
                         a.MoneySecondary += (long)promo["secondaryMoney"];
                         foreach (string item in promo["inGameProducts"].Select(x => (string)x).Where(x => !a.Purchased.Contains(x))) { a.Purchased.Add(item); items.Add(item); }
                     }
                     c.Reply(dto, new JObject
                     {
-                        ["class"] = M + "event.purchase.dto.VerifyPurchaseRetDTO", ["productID"] = productID, ["status"] = 1, ["moneyPrimary"] = a.MoneyPrimary,
+                        ["class"] = M + "event.purchase.dto.VerifyPurchaseRetDTO", ["productID"] = productID, ["status"] = status, ["moneyPrimary"] = a.MoneyPrimary,
                         ["moneySecondary"] = a.MoneySecondary, ["playerBall"] = BallJson(a), ["inGameProductsKeys"] = items,
                     });
                     break;
@@ -369,7 +372,7 @@ namespace StandInServer
             else if (type == 2) a.MaxPrecisionPCI = value;
             else if (type == 3 && setAsCurrentBall) a.BallKey = key;
             c.Reply(dto, new JObject { ["class"] = M + "event.purchase.dto.PurchaseInGameItemRetDTO", ["itemKey"] = key, ["playerBall"] = BallJson(a), ["moneyPrimary"] = a.MoneyPrimary, ["moneySecondary"] = a.MoneySecondary });
-            if (type == 3) Progress(a, 9, a.Purchased.Count(k => Entry("inGameProducts", k) != null && (int)Entry("inGameProducts", k)["type"] == 3), true);  // BALLS_OWNED
+            if (type == 3) Progress(a, 9, a.Purchased.Select(k => Entry("inGameProducts", k)).Count(e => e != null && (int)e["type"] == 3 && (int)e["priceAmount"] > 0), true);  // BALLS_OWNED: skins bought
         }
 
         void RankingReply(Connection c, JObject dto, Account a, IEnumerable<Account> accounts)

@@ -20,7 +20,7 @@ namespace StandInServer
         public long GolfUID, MoneyPrimary, MoneySecondary, XP, LastDailyBonusTS, LastHourlyBonusTS, TotalPrimaryWon, TotalSecondaryWon;
         public string BallKey;
         public int MaxPowerPCI, MaxPrecisionPCI, InvitationStatus;
-        public List<string> Purchased = new List<string>(), Friends = new List<string>();
+        public List<string> Purchased = new List<string>(), Friends = new List<string>(), Packs = new List<string>();
         public Dictionary<string, int[]> Versus = new Dictionary<string, int[]>();  // other key -> {victories, defeats}
         public JObject Stats1v1 = GameServer.NewStatsGameType(0), Stats1v3 = GameServer.NewStatsGameType(1);
         public Dictionary<int, JObject> Achievements = new Dictionary<int, JObject>();
@@ -58,6 +58,7 @@ namespace StandInServer
         readonly Dictionary<string, Account> m_accounts = new Dictionary<string, Account>();
         readonly Dictionary<string, Game> m_games = new Dictionary<string, Game>();
         readonly Random m_random = new Random();
+        readonly HashSet<string> m_creditedTransactions = new HashSet<string>();
         readonly long m_startMS = NowMS();
         int m_nextGame = 1;
 
@@ -87,7 +88,7 @@ namespace StandInServer
             {
                 Key = "Player." + num, GolfUID = 100000 + num, Token = Guid.NewGuid().ToString("N"), GolfNickname = nickname,
                 MoneyPrimary = (long)n["moneyPrimary"], MoneySecondary = (long)n["moneySecondary"],
-                BallKey = (string)n["ballKey"], MaxPowerPCI = (int)n["maxPowerPCI"], MaxPrecisionPCI = (int)n["maxPowerPrecisionPCI"],
+                BallKey = (string)n["ballKey"], Purchased = { (string)n["ballKey"] }, MaxPowerPCI = (int)n["maxPowerPCI"], MaxPrecisionPCI = (int)n["maxPowerPrecisionPCI"],
             };
             foreach (JObject ach in Section("gameAchievements"))
                 a.Achievements[(int)ach["type"]] = new JObject { ["class"] = M + "model.achievements.PlayerAchievement", ["currentCount"] = 0L, ["redeemedDates"] = new JArray(((JArray)ach["redeemedLevel"]).Select(x => 0L)), ["redeemedStep"] = -1 };
@@ -184,7 +185,7 @@ namespace StandInServer
             o["moneyPrimary"] = a.MoneyPrimary;
             o["moneySecondary"] = a.MoneySecondary;
             o["purchasedInGameItems"] = new JArray(a.Purchased);
-            o["purchasedPackItems"] = new JArray();
+            o["purchasedPackItems"] = new JArray(a.Packs);
             return o;
         }
 
