@@ -73,7 +73,7 @@ public class PlayRulesTests
 	private static Game Loaded(GameHarness game, GameType type, int numPlayers, int numLevels, string tieBreak = null)
 	{
 		Game match = new Game { Key = "Game." + Guid.NewGuid(), Type = (int)type, CourseKey = "Course.Paris", TieBreakLevelNameChosen = tieBreak };
-		match.LevelNamesChosen = Enumerable.Repeat("grass", numLevels).ToList();
+		match.LevelNamesChosen = Enumerable.Repeat("Level1", numLevels).ToList();
 		match.AddPlayer(GameHarness.Main != null && GameHarness.Main.Player != null ? GameHarness.Main.Player : new Player { Key = "Player.0" }, 0);
 		for (int i = 1; i < numPlayers; i++) match.AddPlayer(new GamePlayer { Key = "Player.P" + i, PlayerBall = PlayerBall.DEFAULT }, i);
 		match.LoadLevels();
@@ -84,14 +84,12 @@ public class PlayRulesTests
 	[Fact]
 	public void PointsFollowTheTwoAndFourPlayerTablesWithTiesSharedAndTheTieBreakRankedByDistance()
 	{
-		using (TempLevels files = new TempLevels())
 		using (GameHarness game = new GameHarness())
 		{
-			files.Write("grass", TempLevels.Grass(3, 4));
 			game.LoginToHome();
 			// The games are loaded first: ending a level hands on to DetermineNextState, which the frames would run.
 			Game two = Loaded(game, GameType.ONE_V_ONE, 2, 2), tie = Loaded(game, GameType.ONE_V_ONE, 2, 2);
-			Game four = Loaded(game, GameType.ONE_V_THREE, 4, 2), tieBreak = Loaded(game, GameType.ONE_V_THREE, 4, 1, "grass");
+			Game four = Loaded(game, GameType.ONE_V_THREE, 4, 2), tieBreak = Loaded(game, GameType.ONE_V_THREE, 4, 1, "TieBreak");
 
 			Assert.Equal(new[] { 0, 1 }, EndLevel(two, 5, 3));
 			Assert.Equal(1, two.StartingPlayerIndex);
@@ -114,10 +112,8 @@ public class PlayRulesTests
 	[Fact]
 	public void StandingsCanChangeWhileTheClosestGapBetweenPlayersStillInIsWithinThePointsLeft()
 	{
-		using (TempLevels files = new TempLevels())
 		using (GameHarness game = new GameHarness())
 		{
-			files.Write("grass", TempLevels.Grass(3, 4));
 			Game two = Loaded(game, GameType.ONE_V_ONE, 2, 3);
 			two.Players[0].SetScoreForLevel(2, 0);
 			two.CurrLevelIndex = 1;
@@ -184,7 +180,7 @@ public class PlayRulesTests
 	[Fact]
 	public void AITargetAreasAreInclusiveTheLastMatchingAreaAimsAndScriptedForcesComeFirst()
 	{
-		Level level = Parse(TempLevels.Grass(25, 40).Split('\n'));
+		Level level = Parse(Resources.Load<TextAsset>("Levels/Level1").text.Split('\n'));
 		AITargetLevel target = new AITargetLevel("L");
 		target.AddArea(0, 0, 10, 10, 2, 3, 0.3f);
 		target.AddArea(5, 5, 6, 6, 8, 9);

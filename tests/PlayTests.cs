@@ -1,6 +1,6 @@
-// The playing jobs (J19-J23) through the game's own code on the stand-ins. The level files, the play
-// screen and the ball prefabs are engine assets that aren't here: the tests write their own level text
-// into a temp Resources folder, and where a screen would drive a state they drive it the same way.
+// The playing jobs (J19-J23) through the game's own code on the stand-ins, on the level files the game
+// ships. The play screen and the ball prefabs are engine assets that aren't here: where a screen would
+// drive a state the tests drive it the same way.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -14,35 +14,6 @@ using Newtonsoft.Json.Linq;
 using ObvoVan;
 using UnityEngine;
 using Xunit;
-
-/// <summary>Test helper: a temp Resources folder (the shipped resources copied in) with level files.</summary>
-public sealed class TempLevels : IDisposable
-{
-	// 3 rows x 4 cols of 40 px tiles (4 units), par 2: grass, a start area, a hole, a rotated half wall, a wall outline.
-	public const string PLAIN = "0\n3,4,40,2,Plain\n1,2,1,1,2,2,1|4,1,1,1,1|7|90,1\n0,0,40,0,40,10,0,10";
-
-	private readonly string m_oldFolder = Resources.Folder;
-	public readonly string Folder = Directory.CreateTempSubdirectory("res-").FullName;
-
-	public TempLevels(params string[] plainLevels)
-	{
-		foreach (string file in Directory.GetFiles(m_oldFolder)) File.Copy(file, Path.Combine(Folder, Path.GetFileName(file)));
-		Directory.CreateDirectory(Path.Combine(Folder, "Levels"));
-		foreach (string name in plainLevels) Write(name, PLAIN);
-		Resources.Folder = Folder;
-	}
-
-	public void Write(string name, string text) { File.WriteAllText(Path.Combine(Folder, "Levels", name + ".txt"), text); }
-
-	/// <summary>A level of grass tiles only (40 px, 4 units each), which the map builder builds without prefabs.</summary>
-	public static string Grass(int rows, int cols) { return "0\n" + rows + "," + cols + ",40,3,Grass\n" + string.Join(",", Enumerable.Repeat("1", rows * cols)); }
-
-	public void Dispose()
-	{
-		Resources.Folder = m_oldFolder;
-		Directory.Delete(Folder, true);
-	}
-}
 
 /// <summary>
 /// Test helper: another player's plain client speaking the frame protocol ([int32 big-endian length][zlib JSON])
@@ -146,7 +117,6 @@ public class PlayTests
 	[Fact]
 	public void J19_LevelLoaderParsesTheLevelTextAndReportsAMissingFile()
 	{
-		using (TempLevels files = new TempLevels("plain"))
 		using (GameHarness game = new GameHarness())
 		using (StringWriter errors = new StringWriter())
 		{
@@ -155,27 +125,26 @@ public class PlayTests
 			List<Level> loaded = null;
 			try
 			{
-				GameHarness.Main.Levels.GetLevels(new List<string> { "plain", "missing" }, levels => loaded = new List<Level>(levels));
+				GameHarness.Main.Levels.GetLevels(new List<string> { "Level1", "missing" }, levels => loaded = new List<Level>(levels));
 				Assert.True(game.RunUntil(() => loaded != null));
 			}
 			finally { Console.SetError(stderr); }
 
 			Assert.Contains("Can't load level 'missing' - the level file doesn't exist", errors.ToString());
 			Level level = Assert.Single(loaded);
-			Assert.Equal(("plain", 3, 4, 2, "Plain", 16f, 12f), (level.Name, level.Rows, level.Cols, level.Par, level.DisplayName, level.Width, level.Height));
-			Assert.Equal(12, level.Tiles.Count);
-			Assert.Equal(TileType.START_AREA, level.GetTile(0, 1).Type);
-			Assert.Equal(ObstacleType.HOLE, level.GetTile(6).Obstacle);
-			Tile halfWall = level.GetTile(9.5f, 9f);
-			Assert.Equal((2, 2, ObstacleType.HALF_WALL, 90), (halfWall.Row, halfWall.Col, halfWall.Obstacle, halfWall.Rotation));
-			Assert.Equal(new[] { new Vector2(0, 0), new Vector2(4, 0), new Vector2(4, 1), new Vector2(0, 1) }, Assert.Single(level.Walls).Points);
+			Assert.Equal(("Level1", 25, 40, 3, "Level 1", 160f, 100f), (level.Name, level.Rows, level.Cols, level.Par, level.DisplayName, level.Width, level.Height));
+			Assert.Equal(1000, level.Tiles.Count);
+			Assert.Equal(TileType.START_AREA, level.GetTile(11, 2).Type);
+			Tile hole = level.GetTile(145f, 49f);
+			Assert.Equal((12, 36, TileType.GRASS, ObstacleType.HOLE), (hole.Row, hole.Col, hole.Type, hole.Obstacle));
+			Assert.Equal(4, level.Walls.Count);
+			Assert.Equal(new[] { new Vector2(0, 0), new Vector2(160, 0), new Vector2(160, 1), new Vector2(0, 1) }, level.Walls[0].Points);
 		}
 	}
 
 	[Fact]
 	public void J20_TutorialAndTrainingCreateTheSinglePlayerGameAndAskForTheGameScene()
 	{
-		using (TempLevels files = new TempLevels("tuto_1", "tuto_2", "training_1", "training_2", "training_3"))
 		using (GameHarness game = new GameHarness())
 		{
 			// A new guest hasn't played the tutorial: after the game data, GetGameData goes to ChooseTutorial.
@@ -185,8 +154,9 @@ public class PlayTests
 			Game tuto = GameHarness.Main.Player.CurrGame;
 			Assert.Equal("ChooseTutorial", game.States.Last());
 			Assert.Equal((GameType.TUTORIAL, "Course.Tutorial"), (tuto.TypeAsGameType, tuto.CourseKey));
-			Assert.Equal(new[] { "tuto_1", "tuto_2" }, tuto.Levels.Select(l => l.Name));
+			Assert.Equal(new[] { "Level1", "Level2" }, tuto.Levels.Select(l => l.Name));
 			Assert.True(tuto.IsReady);
+
 
 			// Back on the Home scene, its training button's state.
 			EngineLoop.SetLoadedLevel("Home");
@@ -195,14 +165,21 @@ public class PlayTests
 			Game training = GameHarness.Main.Player.CurrGame;
 			Assert.Equal((GameType.TRAINING, "Course.Training"), (training.TypeAsGameType, training.CourseKey));
 			Assert.True(game.RunUntil(() => training.IsReady));
-			Assert.Equal(new[] { "training_1", "training_2", "training_3" }, training.Levels.Select(l => l.Name));
+			Assert.Equal(new[] { "Level1", "Level2", "Level175" }, training.Levels.Select(l => l.Name));
+
+			// The Game scene's state (the tutorial played): LoadLevel builds the first level from the tile placeholders,
+			// its start area's middle the default start.
+			PlayerSave.Get().HasPlayedTuto = true;
+			Gem.FSM.ChangeState("StartPlay");
+			Assert.True(game.RunUntil(() => game.States.Contains("LoadLevel")));
+			Assert.Equal(new Vector3(14, 50, 3), Gem.FSM.GetState<StateLoadLevel>().DefaultStartingPos);
+			Assert.NotNull(GameObject.Find("MapHolder/Tile12_3_StartArea(Clone)"));
 		}
 	}
 
 	[Fact]
 	public void J21_OnlineMatchJoinsRelaysAndReplaysActionsAndTheEndSetsMoneyXpAndStats()
 	{
-		using (TempLevels files = new TempLevels("miami_1", "miami_2", "miami_3", "miami_4", "tiebreak_1"))
 		using (GameHarness game = new GameHarness())
 		{
 			game.LoginToHome();
@@ -265,11 +242,9 @@ public class PlayTests
 	[Fact]
 	public void J21_AIJoinsThroughASimulatedEventAndShootsAtItsTargetAreaWithItsForce()
 	{
-		using (TempLevels files = new TempLevels("tiebreak_1"))
 		using (GameHarness game = new GameHarness())
 		{
-			// The AI course's levels are the ones the AI has target areas for: 25 x 40 grass tiles of 4 units.
-			foreach (string name in new[] { "Level1", "Level2", "Level175" }) files.Write(name, TempLevels.Grass(25, 40));
+			// The AI course's levels are the ones the AI has target areas for: 25 x 40 tiles of 4 units.
 			game.LoginToHome();
 			Player player = GameHarness.Main.Player;
 			player.FindServerGame(Gem.LocalDB.Get<Course>("Course.Rio"));
@@ -306,14 +281,13 @@ public class PlayTests
 	[Fact]
 	public void J22_FourPlayerLevelEndsEarlyWithSharedPointsAndMinusOneForTheLeaverThenTheGameEnds()
 	{
-		using (TempLevels files = new TempLevels("paris_1"))
 		using (GameHarness game = new GameHarness())
 		{
 			game.LoginToHome();
 			Player player = GameHarness.Main.Player;
 
 			// A one-level game for four, no tie-break level chosen, as the server hands it; the program loads and plays it.
-			Game match = new Game { Key = "Game.Four", Type = (int)GameType.ONE_V_THREE, CourseKey = "Course.Paris", LevelNamesChosen = new List<string> { "paris_1" } };
+			Game match = new Game { Key = "Game.Four", Type = (int)GameType.ONE_V_THREE, CourseKey = "Course.Paris", LevelNamesChosen = new List<string> { "Level1" } };
 			match.AddPlayer(player, 0);
 			foreach (string name in new[] { "B", "C", "D" }) match.AddPlayer(new GamePlayer { Key = "Player." + name, GolfNickname = name, PlayerBall = PlayerBall.DEFAULT }, -1);
 			player.LoadAndPlayGame(match);
@@ -342,10 +316,8 @@ public class PlayTests
 	[Fact]
 	public void J23_RejoinAfterADropAppliesTheResyncAndLeavingIsAnsweredAndNotified()
 	{
-		using (TempLevels files = new TempLevels())
 		using (GameHarness game = new GameHarness())
 		{
-			foreach (string name in new[] { "miami_1", "miami_2", "miami_3", "miami_4", "tiebreak_1" }) files.Write(name, TempLevels.Grass(3, 4));
 			game.LoginToHome();
 			string key = GameHarness.Main.Player.Key;
 			GameHarness.Main.Player.FindServerGame(Gem.LocalDB.Get<Course>("Course.Miami"));

@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine: resources read from a folder beside the program. A text file is a
-// TextAsset, a .png / .jpg a Texture2D (or a Sprite when asked for one); anything else, and what
-// isn't there, is null as in the engine.
+// TextAsset, a .png / .jpg a Texture2D (or a Sprite when asked for one), a .prefab a blank placeholder
+// GameObject; anything else, and what isn't there, is null as in the engine.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -66,6 +66,17 @@ namespace UnityEngine
 			{
 				byte[] bytes = File.ReadAllBytes(file);
 				return new TextAsset { name = name, bytes = bytes };
+			}
+			if (ext == ".prefab" && type.IsAssignableFrom(typeof(GameObject)))
+			{
+				// A placeholder for a prefab the engine's editor builds: an asset (outside the scene) of the file's name with the
+				// engine components its lines name and none of the game's scripts; a SpriteRenderer shows a blank one-unit sprite.
+				GameObject prefab = new GameObject(name);
+				EngineLoop.s_objects.Remove(prefab);
+				foreach (string line in File.ReadAllLines(file).Where(l => l.Trim() != ""))
+					if (prefab.AddComponent(Type.GetType("UnityEngine." + line.Trim(), true)) is SpriteRenderer renderer)
+						renderer.sprite = Sprite.Create(new Texture2D(100, 100), new Rect(0, 0, 100, 100), new Vector2(0.5f, 0.5f));
+				return prefab;
 			}
 			if (ImageExtensions.Contains(ext))
 			{
