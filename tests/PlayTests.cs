@@ -336,7 +336,7 @@ public class PlayTests
 				Assert.True(game.RunUntil(() => game.States.Last() == "Init"), string.Join(" > ", game.States));
 
 				// Back with the saved session (what Init does with it): GetGameData finds the dropped game and rejoins it.
-				Gem.FSM.ChangeState("ConnectCatapult", new ConnectCatapultData { PlayerSave = PlayerSave.Get() });
+				game.ConnectWithSavedSession();
 				Func<Game> curr = () => GameHarness.Main.Player != null ? GameHarness.Main.Player.CurrGame : null;
 				Assert.True(game.RunUntil(() => curr() != null && curr().TieBreakLevel != null && Application.loadedLevelName == "Game"));
 				Game match = curr();
