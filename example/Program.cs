@@ -1,5 +1,6 @@
 // The program's start: does what the engine does with the boot scene (a GameObject with Gem, whose
-// RequireComponents add CClient, SoundManager, SceneController and FSM, and one with Main and its
+// RequireComponents add CClient, SoundManager, SceneController and FSM, and the two AudioSources
+// SoundManager plays through, the first for sound effects and the second for music; one with Main and its
 // MainSounds, kept with it across scenes; the sounds' clips are engine assets, left empty), marks the "Login" scene loaded, then runs the engine stand-in's frame loop until
 // Application.Quit, or until the limit given on the command line: --frames N or --seconds S.
 using System;
@@ -39,12 +40,14 @@ namespace Example
 			UnityEngine.Debug.Log("[Start] Frame loop ended after " + clock.Elapsed.TotalSeconds.ToString("0.0") + " s");
 		}
 
-		/// <summary>The boot scene: "Login" loaded, Gem's object, and Main's object (with MainSounds) kept with it.</summary>
+		/// <summary>The boot scene: "Login" loaded, Gem's object (with its two AudioSources), and Main's object (with MainSounds) kept with it.</summary>
 		public static void Boot()
 		{
 			EngineLoop.SetLoadedLevel("Login");
 			GameObject gem = new GameObject("Gem");
 			gem.AddComponent<Gem>();
+			gem.AddComponent<AudioSource>();
+			gem.AddComponent<AudioSource>();
 			GameObject main = new GameObject("Main");
 			main.transform.SetParent(gem.transform);
 			main.AddComponent<MainSounds>();

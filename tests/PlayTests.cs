@@ -174,6 +174,9 @@ public class PlayTests
 			Assert.True(game.RunUntil(() => game.States.Contains("LoadLevel")));
 			Assert.Equal(new Vector3(14, 50, 3), Gem.FSM.GetState<StateLoadLevel>().DefaultStartingPos);
 			Assert.NotNull(GameObject.Find("MapHolder/Tile12_3_StartArea(Clone)"));
+
+			// Training's countdown moves on at once (its sound stopped on Gem's sfx source); StartLevel then needs the play screen.
+			Assert.True(game.RunUntil(() => Gem.FSM.CurrState.Name == "StartLevel"), string.Join(" > ", game.States));
 		}
 	}
 
