@@ -26,6 +26,7 @@ public class AchievementNotif : NotificationDisplayer {
 	private List<int> m_levels;
 
 	private StarAchievementComponent m_starToAnim;
+	private bool m_isShowing;
 
 	public override void Awake() {
 		base.Awake();
@@ -66,9 +67,11 @@ public class AchievementNotif : NotificationDisplayer {
 		m_achievements.Add(achievement);
 		m_levels.Add(levelPassed);
 
-		// Called on every add, so a second add during a visible notice replaces its content right
-		// away; the queue is also drained from _onHide.
-		_showNextAchievement();
+		// Only shown right away when no notice is showing or hiding; otherwise the queue is drained
+		// from _onHide.
+		if(!m_isShowing) {
+			_showNextAchievement();
+		}
 		return true;
 	}
 
@@ -76,6 +79,7 @@ public class AchievementNotif : NotificationDisplayer {
 
 	protected override void _onHide(Tween currentTween) {
 		base._onHide(currentTween);
+		m_isShowing = false;
 		_showNextAchievement();
     }
 
@@ -128,6 +132,7 @@ public class AchievementNotif : NotificationDisplayer {
 			}
 		}
 
+		m_isShowing = true;
 		Show();
 		StartCoroutine(_waitThenHide());
 	}
