@@ -721,11 +721,15 @@ public class Ball : MonoBehaviour, IComparable
 		}
 
 		// Has to happen *after* IsPutted to ensure the tie break works (for players who _are_ in the middle of the tie break hole)
+		// Setting IsDead resets the ball, so a ball putted outside the tie-break is marked putted again
+		bool wasFullyPutted = IsFullyPutted && !game.CurrLevel.IsTieBreaker;
 		IsDead = resync.IsDead;
+		IsPutted = wasFullyPutted;
+		IsFullyPutted = wasFullyPutted;
 
-		if (IsDead)
+		if (IsDead || IsFullyPutted)
 		{
-			// Ensure we don't bounce around for too long if we've been destroyed
+			// Ensure we don't bounce around for too long if we've been destroyed, and keep putted balls hidden as SetIsFullyPutted does
 			gameObject.SetActive(false);
 		}
 

@@ -110,6 +110,20 @@ public class PlayRulesTests
 	}
 
 	[Fact]
+	public void APuttedBallStaysPuttedAndHiddenThroughAResync()
+	{
+		using (GameHarness game = new GameHarness())
+		{
+			Game two = Loaded(game, GameType.ONE_V_ONE, 2, 2);
+			Ball ball = PlayTests.GiveBall(two.Players[1], 1, 0);
+			Vec3Int at = new Vec3Int(2000, 2000);
+			Assert.True(ball.FromBallResync(new BallResync { IsPutted = true, CurrPosition = at, LastPosition = at, StartPosition = at, CurrRotation = new Vec3Int(0) }, two));
+			Assert.Equal((true, true, false), (ball.IsPutted, ball.IsFullyPutted, ball.gameObject.activeSelf));
+			Assert.True(ball.ToBallResync().IsPutted);
+		}
+	}
+
+	[Fact]
 	public void StandingsCanChangeWhileTheClosestGapBetweenPlayersStillInIsWithinThePointsLeft()
 	{
 		using (GameHarness game = new GameHarness())
