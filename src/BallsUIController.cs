@@ -111,9 +111,9 @@ public class BallsUIController : UIControllerBase {
         RectTransformUtil.SetRightTopPosition( this.PlayerBallsDisplayer.CurrentRectTransforms, pos);
 		
         pos.x = this.StoreBallsDisplayer.CurrentRectTransforms.rect.width * 0.5f;
-        // The store list is always placed below the player list's height, even while that list is
-        // hidden.
-        pos.y = ( m_performenceSizeY + this.PlayerBallsDisplayer.CurrentRectTransforms.rect.height ) * -1;
+        // The store list is placed below the player list's height only while that list is
+        // shown.
+        pos.y = ( m_performenceSizeY + (this.PlayerBallsDisplayer.gameObject.activeSelf ? this.PlayerBallsDisplayer.CurrentRectTransforms.rect.height : 0f) ) * -1;
         RectTransformUtil.SetRightTopPosition( this.StoreBallsDisplayer.CurrentRectTransforms, pos);
 
         // Only the first layout scrolls to the top; later resizes keep the user's position.
