@@ -177,10 +177,13 @@ public class CoursesChooseUIController : UIControllerBase
             BtnBall.BtnClick.interactable = enable;
         }
 
-        // Throws if InitCourses has not built m_courseDisplayers yet or returned early.
-        foreach (CourseDisplayer courseDisplayer in m_courseDisplayers)
+        // Skipped if InitCourses has not built m_courseDisplayers yet or returned early.
+        if (m_courseDisplayers != null)
         {
-            courseDisplayer.EnableButton(enable);
+            foreach (CourseDisplayer courseDisplayer in m_courseDisplayers)
+            {
+                courseDisplayer.EnableButton(enable);
+            }
         }
     }
 
