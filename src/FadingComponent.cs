@@ -61,8 +61,8 @@ public class FadingComponent : MonoBehaviour
 		m_currentDuration = 0;
 		
 		m_startAlpha = Alpha;
-		// Ends at the opposite extreme: alpha 0 goes to 1 and alpha 1 goes to 0.
-		m_endAlpha = Math.Abs(Alpha - 1);
+		// Ends at the opposite extreme: alpha MinAlpha goes to 1 and any other start goes to MinAlpha.
+		m_endAlpha = m_startAlpha == MinAlpha ? 1f : MinAlpha;
 		
 		// Fades in only when starting exactly at MinAlpha; any other start fades out.
 		m_isFadingIn = m_startAlpha == MinAlpha;
