@@ -178,12 +178,13 @@ public class FriendsUIController : UIControllerBase
     public void InitFriendsList()
     {
         // Removing before adding stops repeated InitFriendsList calls from stacking handlers. The
-        // remove handler below has no such guard.
+        // remove handler below is guarded the same way.
         Main.instance.Player.Friends.SignalOnAddFriend -= _onAddFriend;
         Main.instance.Player.Friends.SignalOnAddFriend += _onAddFriend;
 
         FriendSearchDisplayer.gameObject.SetActive(true);
         
+        Main.instance.Player.Friends.SignalOnRemoveFriend -= _onRemoveFriend;
         Main.instance.Player.Friends.SignalOnRemoveFriend += _onRemoveFriend;
 
         // Facebook
@@ -326,11 +327,11 @@ public class FriendsUIController : UIControllerBase
         // sub-pixel scroll offsets.
         m_vecGridLayoutPosition.y = Mathf.Round(GridLayout.transform.localPosition.y);
         GridLayout.transform.localPosition = m_vecGridLayoutPosition;
-        // Recycling window: when the grid falls more than one row (cell height plus spacing) below
-        // the last recycle point, one pooled row is moved from the bottom to the top. When it
-        // passes that point going up, a row is moved from the top to the bottom.
+        // Recycling window: when the grid drops below the last recycle point, one pooled row is
+        // moved from the bottom to the top. When it rises more than one row (cell height plus
+        // spacing) above that point, a row is moved from the top to the bottom.
         // m_gridLayoutPositionY moves one row each time so the next step is measured from there.
-        if (GridLayout.transform.localPosition.y <= m_gridLayoutPositionY + (m_sizeObjectY + GridLayout.spacing.y))
+        if (GridLayout.transform.localPosition.y < m_gridLayoutPositionY)
         {
             if (m_currentIndex == 0)
             {
@@ -621,6 +622,7 @@ public class FriendsUIController : UIControllerBase
                 {
                     // invite button
                     m_allDisplayFriends[i].IsInviteDisplayer = true;
+                    m_allDisplayFriends[i].BtnInviteAll.onClick.RemoveListener(_onFbInviteAllFriends);
                     m_allDisplayFriends[i].BtnInviteAll.onClick.AddListener(_onFbInviteAllFriends);
                 }
             }
