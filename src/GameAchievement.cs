@@ -177,7 +177,7 @@ public class GameAchievement : CEntity, IComparable
 
 
     /// <summary>
-    /// Sorts by Type; it never returns 0, even for equal types or the same object.
+    /// Sorts by Type; equal types compare as 0.
     /// </summary>
     public int CompareTo(object obj)
     {
@@ -185,14 +185,10 @@ public class GameAchievement : CEntity, IComparable
 
         if (server == null)
         {
-            return -1;
+            return 1;
         }
 
-        if (this.Type < server.Type)
-        {
-            return -1;
-        }
-        return 1;
+        return this.Type.CompareTo(server.Type);
     }
 
         public override string ToString()
