@@ -375,6 +375,9 @@ public class GameCatapultConnection
 			Gem.Catapult.RemoveCallback("com.obvovan.microgolfmulti.server.event.game.notify.NotifyInvitedGame");
 			Gem.Catapult.RemoveCallback("com.obvovan.microgolfmulti.server.event.game.notify.NotifyInvitedGameRescind");
 			Gem.Catapult.RemoveCallback("com.obvovan.microgolfmulti.server.event.game.notify.NotifyInvitedGameRefusal");
+
+			// resync
+			Gem.Catapult.RemoveCallback("com.obvovan.microgolfmulti.server.event.game.resync.ResyncGame");
 		}
 	}
 
