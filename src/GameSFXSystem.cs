@@ -35,9 +35,8 @@ public class GameSFXSystem : MonoBehaviour {
         // of carrying on from the old one.
         clone.SetActive(false);
         clone.transform.localPosition = position;
-        // The rotation values go straight into a raw quaternion with w of 5, not into Euler
-        // angles.
-        clone.transform.localRotation = new Quaternion(rotate.x, rotate.y, rotate.z, 5);
+        // The rotation values are read as Euler angles.
+        clone.transform.localRotation = Quaternion.Euler(rotate.x, rotate.y, rotate.z);
         clone.SetActive(true);
     }
     
