@@ -295,7 +295,7 @@ public class HoleController : MonoBehaviour
 				{
 					// A ball that has stopped is pushed toward the hole at its minimum speed, so
 					// it never comes to rest inside the pull.
-					data.BallRigidbody.velocity = ballToThisHoleDir * data.Ball.MinVel;
+					data.BallRigidbody.velocity = -ballToThisHoleDir * data.Ball.MinVel;
 				}
 				// If the ball has a high velocity, slow it down
 				else if(ballVel > data.Ball.MinVel)
