@@ -73,6 +73,7 @@ public class LevelLoader
         SignalOnFirstLevelLoadedHandler firstLevelCallback = null)
     {
         // Just some vars for my loading tightness
+        StopLoading();
         m_levelsLoaded     = new List<Level>();
         m_levelNamesToLoad = names;
         m_toLoadIndex      = 0;

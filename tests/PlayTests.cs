@@ -139,6 +139,16 @@ public class PlayTests
 			Assert.Equal((12, 36, TileType.GRASS, ObstacleType.HOLE), (hole.Row, hole.Col, hole.Type, hole.Obstacle));
 			Assert.Equal(4, level.Walls.Count);
 			Assert.Equal(new[] { new Vector2(0, 0), new Vector2(160, 0), new Vector2(160, 1), new Vector2(0, 1) }, level.Walls[0].Points);
+
+			// A new load while one runs replaces it: it finishes once, with its own levels.
+			int finished = 0;
+			List<Level> second = null;
+			GameHarness.Main.Levels.GetLevels(new List<string> { "Level1", "Level2" });
+			GameHarness.Main.Levels.GetLevels(new List<string> { "Level2" }, levels => { finished++; second = new List<Level>(levels); });
+			Assert.True(game.RunUntil(() => second != null));
+			game.RunFrames(10);
+			Assert.Equal(1, finished);
+			Assert.Equal("Level2", Assert.Single(second).Name);
 		}
 	}
 
