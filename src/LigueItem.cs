@@ -142,8 +142,9 @@ public class LigueItem : MonoBehaviour {
         }
     }
     /// <summary>
-    /// Drives the recycling: whenever the grid moves one slot past the last recorded position, a
-    /// displayer is moved from one end to the other and the recorded position shifts by one slot.
+    /// Drives the recycling: whenever the grid moves one slot left of the last recorded position, or
+    /// back right past it, a displayer is moved from one end to the other and the recorded position
+    /// shifts by one slot.
     /// </summary>
     public void Update() {
         if (false == this.m_listIsInited) {
@@ -155,9 +156,9 @@ public class LigueItem : MonoBehaviour {
         this.m_horGridLayoutPosition.x = Mathf.Round(this.FriendsGridLayout.transform.localPosition.x);
         this.FriendsGridLayout.transform.localPosition = this.m_horGridLayoutPosition;
 
-        // Grid moved right by more than one slot: at index 0 there is nothing further left, so the
-        // grid is clamped back to its start and scrolling stops.
-        if (this.FriendsGridLayout.transform.localPosition.x > (this.m_gridLayoutPosition - (this.m_sizeObject + this.FriendsGridLayout.spacing.x))) {
+        // Grid moved right past the recorded position: at index 0 there is nothing further left, so
+        // the grid is clamped back to its start and scrolling stops.
+        if (this.FriendsGridLayout.transform.localPosition.x > this.m_gridLayoutPosition) {
             if (this.m_currentIndex == 0) {
                 if (this.FriendsGridLayout.transform.localPosition.x > this.m_initialGridLayoutPosition) {
                     this.ScrollContainer.velocity = Vector2.zero;
@@ -214,6 +215,7 @@ public class LigueItem : MonoBehaviour {
     /// </summary>
     public void InitLigueItem(List<UserDTO> players) {
         this.m_allLogicalObjects = players;
+        this.m_currentIndex      = 0;
         this.m_numTotalObject    = this.m_allLogicalObjects.Count;
         for (int i = 0; i < this.m_numTotalObject; ++i ) {
             if (i < LigueItem.M_NUM_MAX_DISPLAYED) {
