@@ -176,7 +176,7 @@ public class Logger
 
         // Forwarding happens only when the Gem instance, its Catapult and Restlet all exist.
         // Otherwise it is skipped without notice.
-        if (sendToServer && ObvoVan.Gem.HasInstance && ObvoVan.Gem.Catapult != null && ObvoVan.Gem.Catapult.Restlet != null)
+        if (sendToServer && logMsg != null && ObvoVan.Gem.HasInstance && ObvoVan.Gem.Catapult != null && ObvoVan.Gem.Catapult.Restlet != null)
         {
             ObvoVan.Gem.Catapult.Restlet.LogToServer(logMsg);
         }
