@@ -196,6 +196,7 @@ public class MoneyBarDisplayer : MonoBehaviour {
                 m_isAnimate = false;
                 AnimationAddPrimaryMoney.ShouldContinue = false;
                 AnimationAddPrimaryMoney.gameObject.SetActive(false);
+                m_currentAnimations[0] = null;
             }
             SetCoins(Main.instance.Player.MoneyPrimary, MoneyType.PRIMARY);
         }
@@ -207,6 +208,7 @@ public class MoneyBarDisplayer : MonoBehaviour {
                 m_isAnimate = false;
                 AnimationAddSecondaryMoney.ShouldContinue = false;
                 AnimationAddSecondaryMoney.gameObject.SetActive(false);
+                m_currentAnimations[1] = null;
             }
             SetCoins(Main.instance.Player.MoneySecondary, MoneyType.SECONDARY);
         }
