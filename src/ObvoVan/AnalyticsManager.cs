@@ -451,7 +451,7 @@ namespace ObvoVan
 			{
 				foreach(string key in parameters.Keys)
 				{
-					url += "&" + key + "=" + parameters[key];
+					url += "&" + key + "=" + _escape(parameters[key]);
 				}
 			}
 			
@@ -463,6 +463,14 @@ namespace ObvoVan
 			anEvent.Init(url, shouldUseTestAPI, m_analyticsConstants.ParamNameDelta, m_analyticsConstants.ParamNameRetries);
 			
 			_addEvent(anEvent);
+		}
+
+		/**
+		 *  Returns the given parameter value URL-escaped, or null when it is null
+		 */
+		private string _escape(string value)
+		{
+			return value == null ? null : WWW.EscapeURL(value);
 		}
 
 		/**

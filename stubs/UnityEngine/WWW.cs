@@ -122,6 +122,9 @@ namespace UnityEngine
 
 		public Texture2D texture { get { return new Texture2D(bytes); } }
 
+		// Escapes a URL part (query name or value) with percent-encoding.
+		public static string EscapeURL(string s) { return Uri.EscapeDataString(s); }
+
 		public void Dispose() { m_cancel.Cancel(); }
 	}
 
