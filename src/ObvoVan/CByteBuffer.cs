@@ -99,19 +99,21 @@ public class CByteBuffer
 	{
 		// can we read that far?
 		int sizeOfInt = 4;
-		if (offset + sizeOfInt > m_data.Length)
+		if (offset + sizeOfInt > Length)
 		{
 			throw new ArgumentOutOfRangeException("We don't have enough data to read an int (length: " + Length + ", offset: " + offset + ")");
 		}
 
 		// handle endedness - we always want to use big endian
+		byte[] intBytes = new byte[sizeOfInt];
+		System.Buffer.BlockCopy(m_data, offset, intBytes, 0, sizeOfInt);
 		if (BitConverter.IsLittleEndian)
 		{
-			Array.Reverse(m_data, offset, sizeOfInt);
+			Array.Reverse(intBytes, 0, sizeOfInt);
 		}
 
 		// all done
-		return BitConverter.ToInt32(m_data, offset);
+		return BitConverter.ToInt32(intBytes, 0);
 	}
 
 
