@@ -28,7 +28,7 @@ namespace ObvoVan
                     } else if (value.IndexOf("https://") != -1) {
                         value = value.Substring("https://".Length);
                     }
-                    if (value.LastIndexOf("/") == value.Length - 1) {
+                    if (value.Length > 0 && value.LastIndexOf("/") == value.Length - 1) {
                         value = value.Substring(0, value.Length - 1);
                     }
                     m_host = value;
