@@ -185,8 +185,8 @@ namespace ObvoVan
             }
             m_receiveBuffer.Append(request.bytes, intSize, request.bytes.Length - intSize);
             var retMsgBytes = m_useCompression ? ZlibStream.UncompressBuffer(m_receiveBuffer.Buffer) : m_receiveBuffer.Buffer;
-            // Decodes m_receiveBuffer.Length bytes from the decompressed array.
-            var retMsg = Encoding.UTF8.GetString(retMsgBytes, 0, m_receiveBuffer.Length);
+            // Decodes the whole decompressed array, or m_receiveBuffer.Length bytes when uncompressed.
+            var retMsg = Encoding.UTF8.GetString(retMsgBytes, 0, m_useCompression ? retMsgBytes.Length : m_receiveBuffer.Length);
             retMsg = _cleanJavaCollections(retMsg);
             CEventDTO retDTO = null;
             try {
