@@ -61,6 +61,26 @@ public class ConnectionRulesTests
 	}
 
 	[Fact]
+	public void AConnectThatCompletesAfterItsSocketIsDisconnectedIsIgnored()
+	{
+		using (GameHarness game = new GameHarness())
+		using (Peer peer = new Peer())
+		{
+			// The connects resolve the host name in the background, so they complete after Disconnect
+			// has dropped the socket and its ports.
+			List<TCPSocket> sockets = new List<TCPSocket>();
+			for (int i = 0; i < 20; i++)
+			{
+				TCPSocket socket = new TCPSocket();
+				socket.Connect(HOST, new[] { peer.Port });
+				socket.Disconnect();
+				sockets.Add(socket);
+			}
+			Assert.False(game.RunUntil(() => sockets.Any(s => s.IsConnected), 1));
+		}
+	}
+
+	[Fact]
 	public void CClientMapsVersionAndAuthFailuresToItsConnectResponses()
 	{
 		using (GameHarness game = new GameHarness())

@@ -309,10 +309,10 @@ public class TCPSocket : SocketBase
 	 */
 	private void _onConnect(IAsyncResult ar)
 	{
+		TcpClient socket = (TcpClient)ar.AsyncState;
 		try
 		{
 			// try to finish / end the connect, which should trigger an exception if it fails
-			TcpClient socket = (TcpClient)ar.AsyncState;
 			if (socket != null && socket.Client != null)
 			{
 				socket.EndConnect(ar);
@@ -320,15 +320,18 @@ public class TCPSocket : SocketBase
 		}
 		catch (Exception e)
 		{
-			_logAndDispatchException("[TCPSocket] Error when trying to finish the connect on host " + m_host + ":" + m_ports[m_currPortIndex] + " - " + e);
+			if (socket != null && socket == m_socket && m_ports != null)
+			{
+				_logAndDispatchException("[TCPSocket] Error when trying to finish the connect on host " + m_host + ":" + m_ports[m_currPortIndex] + " - " + e);
+			}
 		}
 
 		// did the 'socket.EndConnect(ar)' call actually connect? Sometimes it doesn't work on iOS, so we add the extra check
-		if (m_socket.Connected)
+		if (socket != null && socket == m_socket && socket.Connected)
 		{
 			// get our stream
-			m_socket.NoDelay = true;
-			m_stream = m_socket.GetStream();
+			socket.NoDelay = true;
+			m_stream = socket.GetStream();
 
 			// we've connected
 			IsConnected = true;
