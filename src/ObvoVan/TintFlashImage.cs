@@ -53,6 +53,7 @@ public class TintFlashImage : MonoBehaviour
 		m_currColourRadians = 0f;
 		m_currTime = 0f;
 		m_maxTime = -1;
+		m_isFadeOnce = false;
 	}
 	
 	public virtual void OnDisable()
