@@ -37,7 +37,8 @@ public class PlayerColliderController : MonoBehaviour {
     // most one sound.
     if (relCollisionVel >= M_MIN_VEL) {
       if (relCollisionVel >= M_MIN_VEL_COLLISION_FX) {
-        ((GameUIController)Main.instance.CurrUIController).HasCollision(collision.contacts[0].point);
+        Vector2 point = (collision.contacts.Length > 0) ? collision.contacts[0].point : (Vector2)transform.position;
+        ((GameUIController)Main.instance.CurrUIController).HasCollision(point);
       }
       // Anything not tagged "Ball" plays the wall sound.
       AudioClip sound = (collision.transform.tag == "Ball") ? Main.instance.MainSounds.SOUND_TOUCH_BALL : Main.instance.MainSounds.SOUND_TOUCH_WALL;
