@@ -44,7 +44,7 @@ public class PlayerFadeController : MonoBehaviour {
   /// </summary>
   public void OnDisable() {
     // Leaves the ball opaque once disabled unless told otherwise.
-    if (ResetAlphaOnDisabled) {
+    if (ResetAlphaOnDisabled && m_renderer != null) {
       _setAlpha(1.0f);
     }
   }
