@@ -638,9 +638,8 @@ public class PlayerFriends
         else
         {
             string setNickname = PlayerNicknameUtil.GetNicknameForDisplay(localFriend);
-            // This assignment can clear a flag set earlier in the batch, so _addOrUpdateFriends
-            // may skip a sort that was needed.
-            m_needSortFriends = setNickname != originalNickname;
+            // Only sets the flag, so a sort needed earlier in the batch is kept.
+            m_needSortFriends = m_needSortFriends || setNickname != originalNickname;
         }
 
         // If the local previous user local copy isn't the same as the one we saved, remove it
