@@ -50,8 +50,8 @@ public class PlayerImageDisplayer : MonoBehaviour
 
     public virtual void SetPlayer(UserDTO player)
     {
-        // Setting the same player again does nothing, which avoids reloading the image.
-        if (player == null || m_player == player) {
+        // Setting the same player again while it is shown does nothing, which avoids reloading the image.
+        if (player == null || (m_player == player && !m_isRandom)) {
             return;
         }
         m_player = player;
