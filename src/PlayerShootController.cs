@@ -240,7 +240,7 @@ public class PlayerShootController : MonoBehaviour {
       if (!gameType.IsTuto() && !gameType.IsTraining()) {
         // Outside tutorials and training, presses on the menu bar or on UI do not start a shot.
         if (Input.mousePosition.y > Screen.height - mainCamControl.MenuBarHeightPixels ||
-            EventSystem.current.IsPointerOverGameObject(Input.GetTouch(0).fingerId)) {
+            EventSystem.current.IsPointerOverGameObject(Input.touchCount > 0 ? Input.GetTouch(0).fingerId : -1)) {
           return;
         }
       }
