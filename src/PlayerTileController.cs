@@ -147,9 +147,9 @@ public class PlayerTileController : MonoBehaviour
         // Handle half tiles - check if the player is still on the correct side of the tile
         if(tile != null && tile.Obstacle.IsHalfTile() && !m_shouldForceTileCheck)
         {
-            // Direction from the ball toward the tile position; a dot product of zero or more with
+            // Direction from the tile position toward the ball; a dot product of zero or more with
             // the rotation vector counts as the water half.
-            Vector2 normDir = (tile.TilePos - m_rigidBody.position).normalized;
+            Vector2 normDir = (m_rigidBody.position - tile.TilePos).normalized;
             Vector2 halfHoleDir = tile.Rotation == 0 ? M_ROT_0 : tile.Rotation == 90 ? M_ROT_90 : tile.Rotation == 180 ? M_ROT_180 : M_ROT_270;
 
             bool isOnWater = Vector2.Dot(halfHoleDir, normDir) >= 0;
