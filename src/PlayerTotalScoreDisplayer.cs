@@ -157,8 +157,8 @@ public class PlayerTotalScoreDisplayer : MonoBehaviour
         TintFlashImage.Tint = BackgroundTimerPlayer.color;
 
         TxtPlayerName.text = PlayerNicknameUtil.GetNicknameForDisplay(Player);
-        // Shows the stored total only; m_currentScore starts from zero in Init, so the first
-        // LevelIsFinished overwrites this with the sum of level scores alone.
+        // Shows the stored total; level scores from LevelIsFinished are added on top of it.
+        m_currentScore = Player.TotalScore;
         TxtTotalScore.text = Player.TotalScore + "";
 
         TintFlashImage.enabled = false;
