@@ -131,6 +131,8 @@ public class PopupManager : MonoBehaviour
             // the background object changes.
             if (m_currPopup.ScreenBg != m_blockerBG)
             {
+                if (m_blockerBG != null)
+                    m_blockerBG.gameObject.SetActive(false);
                 m_blockerBG = m_currPopup.ScreenBg;
                 m_blockerTrigger = m_blockerBG.GetComponent<EventTrigger>();
                 if (m_blockerTrigger == null)
