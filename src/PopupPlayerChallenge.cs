@@ -219,16 +219,20 @@ public class PopupPlayerChallenge : GamePopup
 		
 		// The handler is subscribed before responding, so a failure signal raised during the call
 		// is caught.
+		var gameKey									= m_notifyInvitedGameDTO.GameKey;
 		Main.instance.Player.SignalOnGameLoadFail 	+= _onRespondToInvitationGameFailOrRefuse;
-		Main.instance.Player.RespondToInvitationGame(m_notifyInvitedGameDTO.GameKey, m_isAccepting);
+		Main.instance.Player.RespondToInvitationGame(gameKey, m_isAccepting);
 		
 		// A decline ends the invitation and closes at once. An accept leaves the popup open until
 		// loading fails or the popup is hidden elsewhere.
-		if (!m_isAccepting)
+		if (!isAccepting)
 		{
-			Main.instance.Player.RemoveInvitedGame(m_notifyInvitedGameDTO.GameKey, EndInvitationReason.DECLINE);
+			Main.instance.Player.RemoveInvitedGame(gameKey, EndInvitationReason.DECLINE);
 			
-			Hide(true, true);
+			if (m_notifyInvitedGameDTO != null)
+			{
+				Hide(true, true);
+			}
 		}
 	}
 	
