@@ -143,11 +143,13 @@ public class PurchaseCatapultConnection
     		player.MoneyPrimary = retDTO.MoneyPrimary;
     		player.MoneySecondary = retDTO.MoneySecondary;
     	
-    		if (player.PlayerBall != null && player.PlayerBall != PlayerBall.DEFAULT) player.PlayerBall.Destroy();
-    		player.PlayerBall = retDTO.PlayerBall;
-    		// PlayerBall is used right after assignment, so a null ball from the server would
-    		// throw here.
-    		player.CurrentPlayerColour = new PlayerScoresColoursCustom(player.PlayerBall.GetBallGraphicsForMainPlayer().SpriteColour);
+    		if (retDTO.PlayerBall != null)
+    		{
+    			if (player.PlayerBall != null && player.PlayerBall != PlayerBall.DEFAULT) player.PlayerBall.Destroy();
+    			player.PlayerBall = retDTO.PlayerBall;
+    			// The ball and its colour are only replaced when the server sends a ball.
+    			player.CurrentPlayerColour = new PlayerScoresColoursCustom(player.PlayerBall.GetBallGraphicsForMainPlayer().SpriteColour);
+    		}
     	
     		Debug.Log("[PurchaseCatapultConnection] The player's money is now " + player.MoneyPrimary + "/" + player.MoneySecondary + ", and their ball is now " + player.PlayerBall);
     	
