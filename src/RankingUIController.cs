@@ -336,11 +336,11 @@ public class RankingUIController : UIControllerBase {
         m_vecGridLayoutPosition.y = Mathf.Round(GridLayout.transform.localPosition.y);
         GridLayout.transform.localPosition = m_vecGridLayoutPosition;
 
-        // Recycling threshold: once the grid sits at or below one row pitch (cell height plus
-        // spacing) above the tracked position, the list has scrolled back far enough to bring one
-        // earlier player into view. Example: cell 100 and spacing 10 give a pitch of 110, so each
+        // Recycling threshold: once the grid sits below the tracked position, the list has
+        // scrolled back far enough to bring one earlier player into view. A row pitch is the cell
+        // height plus spacing. Example: cell 100 and spacing 10 give a pitch of 110, so each
         // recycle moves the tracked position by 110.
-        if(GridLayout.transform.localPosition.y <= m_gridLayoutPositionY + (m_sizeObjectY + GridLayout.spacing.y))
+        if(GridLayout.transform.localPosition.y < m_gridLayoutPositionY)
         {
             // At the first logical player there is nothing earlier to recycle, so the grid is
             // pulled back to its starting position and the scroll velocity is cleared to stop the
