@@ -46,7 +46,7 @@ public class ScoresDisplayer: MonoBehaviour
     
 	/// <summary>
 	/// Alpha is forced to zero first so the fade always starts from transparent. The tween is
-	/// reused while alive, and a fresh finish handler is added on each call.
+	/// reused while alive, and its finish handler is attached only once.
 	/// </summary>
 	public void FadeBackground(float delay)
     {
@@ -58,6 +58,7 @@ public class ScoresDisplayer: MonoBehaviour
         
         // Fades alpha to 1 over 2 seconds after the given delay.
         m_tween.TweenAlpha(1f, "easeInOut", 2f, delay);
+        m_tween.SignalOnFinished -= _onTweenFinished;
         m_tween.SignalOnFinished += _onTweenFinished;
     }
     
