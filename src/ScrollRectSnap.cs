@@ -82,9 +82,9 @@ public class ScrollRectSnap : MonoBehaviour {
             return;
 
         } else if(!m_isVertical && GridLayout.constraintCount > 1 && GridLayout.constraint == GridLayoutGroup.Constraint.FixedRowCount) {
-            // The integer division truncates before RoundToInt, so 7 items in 2 rows give 3 + 1 =
-            // 4 columns.
-            count = Mathf.RoundToInt(m_gameObjectsDisplayed.Count / GridLayout.constraintCount) + m_gameObjectsDisplayed.Count % GridLayout.constraintCount;
+            // Columns are the item count divided by rows, rounded up, so 7 items in 2 rows give 4
+            // columns.
+            count = Mathf.CeilToInt((float)m_gameObjectsDisplayed.Count / GridLayout.constraintCount);
         }
 
         Rect totalRect = ((RectTransform)GridLayout.transform).rect;
@@ -105,8 +105,8 @@ public class ScrollRectSnap : MonoBehaviour {
 
         // With cell 200, spacing 20 and 5 items: 5*200 + 4*20 = 1080.
         float totalContentSize = (itemSize * count) + (spacing * (count - 1));
-        // Normalized scroll covers only the overflow; if the content fits exactly this is zero and
-        // the positions below divide by zero.
+        // Normalized scroll covers only the overflow; if the content fits, every position below is
+        // zero.
         float contentOffset = totalContentSize - contentSize;
         
         m_gameObjectsPositions = new float[count];
@@ -119,7 +119,7 @@ public class ScrollRectSnap : MonoBehaviour {
             // Vertical normalized position is 1 at the top, so item order is reversed to keep
             // index 0 first.
             int indexValue = m_isVertical ? count - i - 1 : i;
-            m_gameObjectsPositions[indexValue] = currentPos/contentOffset;
+            m_gameObjectsPositions[indexValue] = contentOffset > 0f ? currentPos/contentOffset : 0f;
         }
 
         // indexLimit must hold exactly two in-range indices {min, max}; any other length falls
