@@ -92,6 +92,16 @@ public class ShootFromCenterDisplayer: MonoBehaviour
     {
         if (gameObject.activeSelf)
         {
+            if (m_transform == null)
+            {
+                m_toShowPos = center;
+                m_toShowRadius = radius;
+            }
+            else
+            {
+                _set(center, radius);
+            }
+
             m_currPulseTime = 0;
             m_isEnding = false;
 
