@@ -156,12 +156,15 @@ public class ShopUIController : UIControllerBase
 	/// </summary>
 	public override void Start()
 	{
-		// This shows the primary list after Awake hid it, so if products load later the primary
-		// tab click returns early and the tab colours are not set.
+		// This shows the primary list after Awake hid it, unless the secondary list is already
+		// shown, and sets the tab colours through the primary tab click.
 		base.Start();
 
 		// We show the prefab
-		this.PrimaryMoneyScrollRect.gameObject.SetActive(true);
+		if (!this.SecondaryMoneyScrollRect.gameObject.activeSelf)
+		{
+			this._onClickToStoreMoneyPrimary();
+		}
 	}
 
 	/// <summary>
