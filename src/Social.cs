@@ -161,8 +161,8 @@ public class Social {
 			}
 		}
 		else {
-			// Walks every invitable friend but stops once size slots are filled; skipped nicknames
-			// leave trailing null slots when fewer than size remain.
+			// Walks every invitable friend but stops once size slots are filled; the arrays are
+			// trimmed to the friends found when fewer than size remain.
 			int i = 0, j = 0, max = invitableFriends.Count;
 
 			while(j<size && i < max) {
@@ -178,6 +178,8 @@ public class Social {
 				
 				i++;
 			}
+			System.Array.Resize(ref m_friendsInvitedNickname, j);
+			System.Array.Resize(ref testToList, j);
 		}
 		
 		// call to AppRequest
