@@ -100,6 +100,7 @@ public class SocialUser {
 				m_textureSize = size;
 			}
 			if (onTextureLoaded != null) onTextureLoaded (ImageTexture);
+			return;
 		}
 
 		// Recorded before the load so _onProfileImageLoaded reads the requested size.
