@@ -49,7 +49,7 @@ public class StateCountdown : ObvoVan.State
         if (GameTypeExtension.ShouldUseGUI(currGame.TypeAsGameType))
         {
             // Start the countdown
-            if (m_uiGameController.CountdownDisplayer != null)
+            if (m_uiGameController != null && m_uiGameController.CountdownDisplayer != null)
             {
                 if (!Main.instance.IsPortrait && m_uiGameController.TextVersus != null)
                     m_uiGameController.TextVersus.gameObject.SetActive(false);
