@@ -189,9 +189,9 @@ public class StateEndGame : ObvoVan.State
         if (dto != null)
         {
             // For AI games the score index mapping is replaced with the one recorded locally when
-            // the request was sent.
+            // the request was sent, or rebuilt from the score keys when the result came first.
             if (GameTypeExtension.IsAI(m_game.TypeAsGameType))
-                dto.ScoresIndexes = m_aiScoreIndexes;
+                dto.ScoresIndexes = m_aiScoreIndexes ?? m_game.Players.ConvertAll(p => dto.ScoreKeys.IndexOf(p.Key));
 
             // The rank is FinalPositions at the ScoresIndexes entry for the local player's index;
             // rank 0 counts as a win.
