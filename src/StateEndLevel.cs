@@ -215,7 +215,7 @@ public class StateEndLevel : ObvoVan.State {
             _showTiebreakResults();
          }
          else {
-            // m_winningPlayer is set here only if some present player has a non-negative distance.
+            // m_winningPlayer is the closest player, or the first in the standings if nobody reached the target.
             if (m_winningPlayer.IsMainPlayer) {
                _showYouWinTiebreakMessage();
             }
@@ -383,6 +383,11 @@ public class StateEndLevel : ObvoVan.State {
 
       //SORT STANDINGS
       m_endLevelStanding.Sort(_sortByTieBreakDist);
+
+      //IF NOBODY REACHED THE TIE BREAKER, THE FIRST IN THE STANDINGS WINS
+      if (m_winningPlayer == null && m_endLevelStanding.Count > 0) {
+         m_winningPlayer = m_endLevelStanding[0].Owner;
+      }
 
       //SET SCORES FOR EACH PLAYER
       int[] SCORES = 

@@ -90,6 +90,7 @@ public class PlayRulesTests
 			// The games are loaded first: ending a level hands on to DetermineNextState, which the frames would run.
 			Game two = Loaded(game, GameType.ONE_V_ONE, 2, 2), tie = Loaded(game, GameType.ONE_V_ONE, 2, 2);
 			Game four = Loaded(game, GameType.ONE_V_THREE, 4, 2), tieBreak = Loaded(game, GameType.ONE_V_THREE, 4, 1, "TieBreak");
+			Game tieBreakMissed = Loaded(game, GameType.ONE_V_ONE, 2, 1, "TieBreak");
 
 			Assert.Equal(new[] { 0, 1 }, EndLevel(two, 5, 3));
 			Assert.Equal(1, two.StartingPlayerIndex);
@@ -106,6 +107,10 @@ public class PlayRulesTests
 			Assert.True(tieBreak.CurrLevel.IsTieBreaker);
 			Assert.Equal(new[] { 1, 2, 4, -1 }, EndLevel(tieBreak));
 			Assert.Equal(2, tieBreak.StartingPlayerIndex);
+			// Nobody reached the target: the first in the standings wins it.
+			tieBreakMissed.CurrLevelIndex = 1;
+			Assert.Equal(new[] { 1, 0 }, EndLevel(tieBreakMissed, 1, 1));
+			Assert.Equal(0, tieBreakMissed.StartingPlayerIndex);
 		}
 	}
 
