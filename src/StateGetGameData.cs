@@ -131,9 +131,9 @@ public class StateGetGameData : State {
 
 		// Get our bonus, if it's the next hour
 		_checkForDroppedGame();
-		DateTime currTime = System.DateTime.Now;
-		// The current local time is truncated to the start of the hour and then marked UTC without
-		// conversion. For example, 14:37 local becomes 14:00 marked UTC.
+		DateTime currTime = System.DateTime.UtcNow;
+		// The current UTC time is truncated to the start of the hour. For example, 14:37 UTC
+		// becomes 14:00 UTC.
 		currTime = new DateTime(currTime.Year, currTime.Month, currTime.Day, currTime.Hour, 0, 0, DateTimeKind.Utc);
 		Int64 currTimestamp = DateTimeExtensions.GetUTCFlashTimestamp(currTime);
 		// The bonus is due once the last bonus time plus the interval has been reached. For
