@@ -590,9 +590,12 @@ public class StateHome : State
 
 	private void _setDailyBonusDTO(GetDailyBonusDTO dailyBonusDTO)
 	{
-        m_homeUIController.BtnGift.ShowBonus(dailyBonusDTO);
+        if (m_homeUIController != null) 
+		{
+			m_homeUIController.BtnGift.ShowBonus(dailyBonusDTO);
+		}
 		
-		if (m_homeUIController.MoneyBarDisplayer != null) 
+		if (m_homeUIController != null && m_homeUIController.MoneyBarDisplayer != null) 
 		{
 			m_homeUIController.MoneyBarDisplayer.SignalOnAnimationFinished += _onAnimationBonusFinished;
 		}

@@ -157,6 +157,8 @@ public class MoneyTests
 				Assert.True(StateHooks.Field<bool>(home, "m_shouldShowBonus"));
 				StateHooks.SetField(home, "m_homeUIController", HomeScreenWithGift());
 				StateHooks.Call(home, "_onGetDailyGift");
+				// The player leaves the home screen before the reply: End drops its controller.
+				StateHooks.SetField(home, "m_homeUIController", null);
 				Assert.True(game.RunUntil(() => save.NumGetDailyBonus == 1));
 				Assert.Equal(700, Player.MoneyPrimary);
 				Assert.Equal(6, Player.MoneySecondary);
