@@ -349,6 +349,10 @@ public class StatePreGame : State
 			m_invitedPlayerKeys = new List<string>();
 			m_invitedPlayerKeys.Add(game.FriendKey);
 			
+			if (m_invitedPlayer != null)
+			{
+				m_invitedPlayer.SignalIsConnectedChange -= _onChangeStatus;
+			}
 			m_invitedPlayer = Main.instance.UserDB.GetUser(game.FriendKey);
 			
 			if (m_invitedPlayer != null)
