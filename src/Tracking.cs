@@ -422,10 +422,24 @@ public class Tracking
 
 	private string _trackRevenue(StoreProduct product, Dictionary<string, string> props = null)
 	{
-		// Spaces and commas both become dots, e.g. "4,99" becomes "4.99"; a price such as "1
-		// 234,56" would become "1.234.56".
-		string price = product.Price.Replace(" ", ".");
-		price        = price.Replace(",", ".");
+		// Only digits are kept and the last dot or comma becomes the decimal dot, e.g. "4,99"
+		// becomes "4.99" and "1 234,56 €" becomes "1234.56".
+		string rawPrice     = product.Price;
+		int decimalIndex    = rawPrice.LastIndexOfAny(new[] { '.', ',' });
+		var priceBuilder    = new System.Text.StringBuilder();
+		for (int i = 0; i < rawPrice.Length; i++)
+		{
+			char c = rawPrice[i];
+			if (char.IsDigit(c))
+			{
+				priceBuilder.Append(c);
+			}
+			else if (i == decimalIndex)
+			{
+				priceBuilder.Append('.');
+			}
+		}
+		string price = priceBuilder.ToString();
 
 		ObvoVan.Gem.Analytics.TrackRevenue(price, product.CurrencyCode, props);
 
