@@ -55,7 +55,7 @@ public sealed class GameHarness : IDisposable
 		return true;
 	}
 
-	/// <summary>J2's path: the guest button's state change, then the login until game data is in.</summary>
+	/// <summary>The guest login's path: the guest button's state change, then the login until game data is in.</summary>
 	public void LoginAsGuest()
 	{
 		RunUntil(() => Gem.FSM.CurrState != null && Gem.FSM.CurrState.Name == "Init");
@@ -64,7 +64,7 @@ public sealed class GameHarness : IDisposable
 	}
 
 	/// <summary>
-	/// J2's login for a player who has played the tutorial, ending on the Home scene. The scenes' screens aren't
+	/// The guest login for a player who has played the tutorial, ending on the Home scene. The scenes' screens aren't
 	/// written: Main's scene handler would find none there and go to Error and Disconnect, so the tests stand in
 	/// for the screens: the handler is unhooked and they drive the states themselves.
 	/// </summary>

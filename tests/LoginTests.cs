@@ -6,7 +6,7 @@ using Xunit;
 public class LoginTests
 {
 	[Fact]
-	public void J2_GuestLoginSavesTheKeyAndSessionTheServerIssued()
+	public void GuestLoginSavesTheKeyAndSessionTheServerIssued()
 	{
 		using (GameHarness game = new GameHarness())
 		{
@@ -20,7 +20,7 @@ public class LoginTests
 	}
 
 	[Fact]
-	public void J3_SavedSessionReconnectsAsTheSameKeyAndARefusedTokenEndsInTheLoginError()
+	public void SavedSessionReconnectsAsTheSameKeyAndARefusedTokenEndsInTheLoginError()
 	{
 		using (GameHarness first = new GameHarness())
 		{
@@ -53,7 +53,7 @@ public class LoginTests
 	}
 
 	[Fact]
-	public void J4_GameDataFillsLocalDBTheBonusIsAddedAndADroppedGameIsRejoined()
+	public void GameDataFillsLocalDBTheBonusIsAddedAndADroppedGameIsRejoined()
 	{
 		using (GameHarness first = new GameHarness())
 		{
@@ -96,7 +96,7 @@ public class LoginTests
 	}
 
 	[Fact]
-	public void J5_AnOlderVersionTakesTheBadVersionPathMaintenanceAndAServerCloseGoThroughDisconnectToInit()
+	public void AnOlderVersionTakesTheBadVersionPathMaintenanceAndAServerCloseGoThroughDisconnectToInit()
 	{
 		using (GameHarness first = new GameHarness())
 		{
@@ -125,7 +125,7 @@ public class LoginTests
 	}
 
 	[Fact]
-	public void J6_FacebookSignInLinkingAGuestAndAFacebookPlayersSessionEachEndInTheirFailureBranch()
+	public void FacebookSignInLinkingAGuestAndAFacebookPlayersSessionEachEndInTheirFailureBranch()
 	{
 		using (GameHarness first = new GameHarness())
 		{

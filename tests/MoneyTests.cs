@@ -1,4 +1,4 @@
-// J7-J10 (balls, shop, store, bonus and promotions) through the game's own states and connections, and
+// Balls, shop, store, bonus and promotions through the game's own states and connections, and
 // the money and product rules they rest on.
 using System.Collections.Generic;
 using System.Reflection;
@@ -48,7 +48,7 @@ public class MoneyTests
 	static InGameProduct Product(string name) { return Gem.LocalDB.Get<InGameProduct>("InGameProduct." + name); }
 
 	[Fact]
-	public void J7_BuyingAnUpgradeTakesItsPriceThenTooLittleMoneyGoesToTheShopWithThePriceNeeded()
+	public void BuyingAnUpgradeTakesItsPriceThenTooLittleMoneyGoesToTheShopWithThePriceNeeded()
 	{
 		using (GameHarness game = new GameHarness())
 		{
@@ -72,7 +72,7 @@ public class MoneyTests
 	}
 
 	[Fact]
-	public void J8_EquippingAnOwnedSkinMakesItTheBallsGraphics()
+	public void EquippingAnOwnedSkinMakesItTheBallsGraphics()
 	{
 		using (GameHarness game = new GameHarness())
 		{
@@ -96,7 +96,7 @@ public class MoneyTests
 	}
 
 	[Fact]
-	public void J9_AStorePurchaseFailsUnpaidThenPaidIsVerifiedAndCreditsTheCoinsOnce()
+	public void AStorePurchaseFailsUnpaidThenPaidIsVerifiedAndCreditsTheCoinsOnce()
 	{
 		OnAndroid(() =>
 		{
@@ -140,7 +140,7 @@ public class MoneyTests
 	}
 
 	[Fact]
-	public void J10_TheDailyGiftAddsTheBonusAndThePromotionIsSavedAndItsPackBoughtOnce()
+	public void TheDailyGiftAddsTheBonusAndThePromotionIsSavedAndItsPackBoughtOnce()
 	{
 		OnAndroid(() =>
 		{

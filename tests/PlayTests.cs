@@ -1,4 +1,4 @@
-// The playing jobs (J19-J23) through the game's own code on the stand-ins, on the level files the game
+// The playing jobs through the game's own code on the stand-ins, on the level files the game
 // ships. The play screen and the ball prefabs are engine assets that aren't here: where a screen would
 // drive a state the tests drive it the same way.
 using System;
@@ -115,7 +115,7 @@ public class PlayTests
 	}
 
 	[Fact]
-	public void J19_LevelLoaderParsesTheLevelTextAndReportsAMissingFile()
+	public void LevelLoaderParsesTheLevelTextAndReportsAMissingFile()
 	{
 		using (GameHarness game = new GameHarness())
 		using (StringWriter errors = new StringWriter())
@@ -153,7 +153,7 @@ public class PlayTests
 	}
 
 	[Fact]
-	public void J20_TutorialAndTrainingCreateTheSinglePlayerGameAndAskForTheGameScene()
+	public void TutorialAndTrainingCreateTheSinglePlayerGameAndAskForTheGameScene()
 	{
 		using (GameHarness game = new GameHarness())
 		{
@@ -191,7 +191,7 @@ public class PlayTests
 	}
 
 	[Fact]
-	public void J21_OnlineMatchJoinsRelaysAndReplaysActionsAndTheEndSetsMoneyXpAndStats()
+	public void OnlineMatchJoinsRelaysAndReplaysActionsAndTheEndSetsMoneyXpAndStats()
 	{
 		using (GameHarness game = new GameHarness())
 		{
@@ -253,7 +253,7 @@ public class PlayTests
 	}
 
 	[Fact]
-	public void J21_AIJoinsThroughASimulatedEventAndShootsAtItsTargetAreaWithItsForce()
+	public void AIJoinsThroughASimulatedEventAndShootsAtItsTargetAreaWithItsForce()
 	{
 		using (GameHarness game = new GameHarness())
 		{
@@ -292,7 +292,7 @@ public class PlayTests
 	}
 
 	[Fact]
-	public void J22_FourPlayerLevelEndsEarlyWithSharedPointsAndMinusOneForTheLeaverThenTheGameEnds()
+	public void FourPlayerLevelEndsEarlyWithSharedPointsAndMinusOneForTheLeaverThenTheGameEnds()
 	{
 		using (GameHarness game = new GameHarness())
 		{
@@ -327,7 +327,7 @@ public class PlayTests
 	}
 
 	[Fact]
-	public void J23_RejoinAfterADropAppliesTheResyncAndLeavingIsAnsweredAndNotified()
+	public void RejoinAfterADropAppliesTheResyncAndLeavingIsAnsweredAndNotified()
 	{
 		using (GameHarness game = new GameHarness())
 		{

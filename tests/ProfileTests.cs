@@ -10,7 +10,7 @@ using Xunit;
 public class ProfileTests
 {
 	[Fact]
-	public void J14_BallBoughtUnlocksAnAchievementWhoseGiftIsRedeemedAndCredited()
+	public void BallBoughtUnlocksAnAchievementWhoseGiftIsRedeemedAndCredited()
 	{
 		using (GameHarness game = new GameHarness())
 		{
@@ -41,7 +41,7 @@ public class ProfileTests
 	}
 
 	[Fact]
-	public void J15_ProfileShowsWinRatioAndLevelAndItsXPBarFollowsTheXPWon()
+	public void ProfileShowsWinRatioAndLevelAndItsXPBarFollowsTheXPWon()
 	{
 		using (GameHarness game = new GameHarness())
 		{
@@ -72,7 +72,7 @@ public class ProfileTests
 	}
 
 	[Fact]
-	public void J13_WorldCountryFriendsAndLastSeasonLeagueRankingsComeInRankingOrder()
+	public void WorldCountryFriendsAndLastSeasonLeagueRankingsComeInRankingOrder()
 	{
 		using (GameHarness game = new GameHarness())
 		{

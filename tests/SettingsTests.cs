@@ -118,7 +118,7 @@ sealed class AnalyticsListener : IDisposable
 public class SettingsTests
 {
 	[Fact]
-	public void J16_SettingsSaveVolumesScheduleTheBonusReminderRefuseChallengesMailSupportAndRateTheApp()
+	public void SettingsSaveVolumesScheduleTheBonusReminderRefuseChallengesMailSupportAndRateTheApp()
 	{
 		using (GameHarness game = new GameHarness())
 		{
@@ -191,7 +191,7 @@ public class SettingsTests
 	}
 
 	[Fact]
-	public void J17_TheDeviceLocaleSetsLangCountryTheTextsLanguageAndThePlayersDetailsOnTheServer()
+	public void TheDeviceLocaleSetsLangCountryTheTextsLanguageAndThePlayersDetailsOnTheServer()
 	{
 		using (new FrenchResources("fr-FR"))
 		using (GameHarness game = new GameHarness())
@@ -236,7 +236,7 @@ public class SettingsTests
 	}
 
 	[Fact]
-	public void J18_TrackedEventsReachTheAnalyticsHostOverHttpsAndTheClientLogGoesThroughTheLogger()
+	public void TrackedEventsReachTheAnalyticsHostOverHttpsAndTheClientLogGoesThroughTheLogger()
 	{
 		TextWriter console = Console.Error;
 		StringWriter errors = new StringWriter();

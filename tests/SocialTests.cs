@@ -1,4 +1,4 @@
-// J11 (friends) and J12 (challenges and invitations) through the game's own connections and Player, with a
+// Friends, challenges and invitations through the game's own connections and Player, with a
 // second player signed in through the game's own client.
 using System.Collections.Generic;
 using ObvoVan;
@@ -49,7 +49,7 @@ public class SocialTests
 	}
 
 	[Fact]
-	public void J11_FriendsLoadSearchByIDAddTheirStatusAndRemove()
+	public void FriendsLoadSearchByIDAddTheirStatusAndRemove()
 	{
 		using (GameHarness game = new GameHarness())
 		{
@@ -107,7 +107,7 @@ public class SocialTests
 	}
 
 	[Fact]
-	public void J12_AFriendsChallengeIsReceivedAndDeclinedThenChallengingThemSendsThemTheInvitation()
+	public void AFriendsChallengeIsReceivedAndDeclinedThenChallengingThemSendsThemTheInvitation()
 	{
 		using (GameHarness game = new GameHarness())
 		{

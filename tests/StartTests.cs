@@ -4,7 +4,7 @@ using Xunit;
 public class StartTests
 {
 	[Fact]
-	public void J1_StartRegistersStatesAndServicesThenGoesFromErrorToInitWithoutTheLoginScene()
+	public void StartRegistersStatesAndServicesThenGoesFromErrorToInitWithoutTheLoginScene()
 	{
 		using (GameHarness game = new GameHarness())
 		{
