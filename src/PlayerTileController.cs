@@ -352,7 +352,7 @@ public class PlayerTileController : MonoBehaviour
             m_playerHasShot = true;
             // Estimates the speed as force × dt / mass. For example, a force of 1000 with dt 0.02
             // and mass 1 gives 20.
-            m_velFromShot = ((float) forceI.ToClientFloat()) * Time.deltaTime / m_rigidBody.mass;       // Force2v2 = Mass * ((Velocity2v2 - Velocity1v3) / dT2v2)
+            m_velFromShot = forceI.ToClientFloat() * Time.deltaTime / m_rigidBody.mass;       // Force = Mass * ((Velocity2 - Velocity1) / dT)
 
             m_shouldForceTileCheck = true;
         }
