@@ -58,7 +58,7 @@ public class BtnHomeBallsDisplayer : BtnHomeDisplayer
 			count = ForceSteps.Count;
 			// Number of upgrades done so far. Bar index k is lit when this value is at least k, so
 			// bar 0 is always lit.
-			numModulo = (int)((maxPower - BallConstants.MIN_POWER)/BallConstants.POWER_INCREASE);
+			numModulo = (maxPower - BallConstants.MIN_POWER)/BallConstants.POWER_INCREASE;
 			for (index = 0; index < count; index++)
 			{
 				if (isFull)
@@ -73,7 +73,7 @@ public class BtnHomeBallsDisplayer : BtnHomeDisplayer
 			}
 			
         	count = PrecisionSteps.Count;
-        	numModulo = (int)((maxPrecision - BallConstants.MIN_PRECISION)/BallConstants.PRECISION_INCREASE);
+        	numModulo = (maxPrecision - BallConstants.MIN_PRECISION)/BallConstants.PRECISION_INCREASE;
         	for (index = 0; index < count; index++)
 			{
 				if (isPrecisionFull)

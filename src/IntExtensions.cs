@@ -4,7 +4,7 @@ public static class IntExtensions
     public static float ToClientFloat(this int i)
     {
         // Inverse of ToServerInt. Example: 1235 becomes 1.235.
-        return ((float)i) / 1000.0f;
+        return i / 1000.0f;
     }
 
     /** Two digits at least, as a time shows it: 5 gives "05", 12 gives "12" */

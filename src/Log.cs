@@ -100,7 +100,7 @@ public class Log
 
 
 		string stringToOutput = logMsg.Format(m_type.Name, true, LogDateOutput.TIME_ONLY);
-		if((int)level == (int)LogLevel.DEBUG || level == LogLevel.INFO)
+		if(level == LogLevel.DEBUG || level == LogLevel.INFO)
 		{
 			UnityEngine.Debug.Log( stringToOutput );
 		}

@@ -250,7 +250,7 @@ public class MapBuilder
         sizeY *= scaleModY;
 
         Vector3 pos = new Vector3(tile.Col * sizeX + sizeX * 0.5f, tile.Row * sizeY + sizeY * 0.5f, depth);
-        Quaternion qua = Quaternion.Euler(Constants.CAMERA_ROTATION + new Vector3(0.0f, 0.0f, (float)-tile.Rotation));
+        Quaternion qua = Quaternion.Euler(Constants.CAMERA_ROTATION + new Vector3(0.0f, 0.0f, -tile.Rotation));
 
         // This is written for border tiles too, which reuse one shared Tile object.
         tile.TilePos = pos;

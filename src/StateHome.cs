@@ -466,7 +466,7 @@ public class StateHome : State
         long numGetDailyBonus = PlayerSave.Get().NumGetDailyBonus;
         
         // A day count of 0 means no daily bonus has been claimed yet, so no invite is shown.
-        if (!Main.instance.Player.IsFacebookUser || numGetDailyBonus == 0 || (numGetDailyBonus % (long)M_DISPLAY_INVITE_FRIENDS_MOD) != 0) 
+        if (!Main.instance.Player.IsFacebookUser || numGetDailyBonus == 0 || (numGetDailyBonus % M_DISPLAY_INVITE_FRIENDS_MOD) != 0) 
         {  
 			_showNextPopup();
 			return;

@@ -128,7 +128,7 @@ public class StateWaitForResync : ObvoVan.State {
 
 		// Show a message saying we'll be quitting the game
 		string quitMessage = Localise.Get(LocaliseConstants.GAME_MSG_OPPONENT_QUIT);
-		quitMessage = quitMessage.Replace(LocaliseConstants.GAME_MSG_OPPONENT_QUIT_TAG_PLAYER_NAME, PlayerNicknameUtil.GetNicknameForDisplay((UserDTO)gamePlayer));
+		quitMessage = quitMessage.Replace(LocaliseConstants.GAME_MSG_OPPONENT_QUIT_TAG_PLAYER_NAME, PlayerNicknameUtil.GetNicknameForDisplay(gamePlayer));
 
 		if (m_playerUI != null && m_playerUI.UIMessageInfo != null) {
 			m_playerUI.UIMessageInfo.SignalOnHide -= _quitGame;

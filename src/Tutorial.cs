@@ -575,7 +575,7 @@ public class Tutorial
 		// half its own size.
 		float offsetY = -anim.RectTransform.rect.height * 0.5f * screenRatioH * scale.y;
 		// Set the anchored pos by hand
-		RectTransform arrowRectTrans = (RectTransform)anim.RectTransform;
+		RectTransform arrowRectTrans = anim.RectTransform;
 		arrowRectTrans.position = new Vector3(worldPos.x + offsetX, worldPos.y + offsetY, 0f);
 		// Tween in the direction we are pointing
 		float dist = m_tweenDistArrow;

@@ -272,7 +272,7 @@ public class CConvertUtil
 		}
 
 		// ask a JSON object instance to convert the JToken into an actual type - this will handle case where instance is wrapped inside extra tag (e.g. the 'item' tag)
-		JObject jObj = ((JToken)firstToken).Value<JObject>();
+		JObject jObj = firstToken.Value<JObject>();
 
 		// all done
 		return GetTypeFromJObject(jObj, compareType);
