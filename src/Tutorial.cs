@@ -611,8 +611,8 @@ public class Tutorial
 		{
 			anim.RectTransform.position = new Vector3(Screen.width * 0.35f, Screen.height * 0.55f, 0f);
 		}
-		Vector3 startPos = anim.RectTransform.localPosition;
-        // First middle pos for the tution hand
+		Vector3 endPos = anim.RectTransform.localPosition;
+        // Second middle pos for the tution hand
         if (Main.instance.IsPortrait)
 		{
 			anim.RectTransform.position = new Vector3(Screen.width * 0.9f, Screen.height * 0.35f, 0f);
@@ -621,7 +621,7 @@ public class Tutorial
 		{
 			anim.RectTransform.position = new Vector3(Screen.width * 0.35f, Screen.height * 0.3f, 0f);
 		}
-        Vector3 middlePos1 = anim.RectTransform.localPosition;
+        Vector3 middlePos2 = anim.RectTransform.localPosition;
         if (Main.instance.IsPortrait)
 		{
 			anim.RectTransform.position = new Vector3(Screen.width * 0.7f, Screen.height * 0.35f, 0f);
@@ -630,7 +630,7 @@ public class Tutorial
 		{
 			anim.RectTransform.position = new Vector3(Screen.width * 0.35f, Screen.height * 0.4f, 0f);
 		}
-        Vector3 middlePos2 = anim.RectTransform.localPosition;
+        Vector3 middlePos1 = anim.RectTransform.localPosition;
 		if (Main.instance.IsPortrait)
 		{
 			anim.RectTransform.position = new Vector3(Screen.width * 0.7f, Screen.height * 0.65f, 0f);
@@ -639,9 +639,9 @@ public class Tutorial
 		{
 			anim.RectTransform.position = new Vector3(Screen.width * 0.65f, Screen.height * 0.4f, 0f);
 		}
-        Vector3 endPos = anim.RectTransform.localPosition;
+        Vector3 startPos = anim.RectTransform.localPosition;
 		// Move the tutorial hand
-		Tween tween = anim.CreateTween(endPos, startPos, middlePos2, middlePos1);
+		Tween tween = anim.CreateTween(startPos, endPos, middlePos1, middlePos2);
 		tween.SignalOnFinished += _onHandTweenFinished;
 		// This starts the hand sequence now; each following step is driven by
 		// _onHandTweenFinished.
