@@ -90,18 +90,20 @@ public class ShootFromCenterDisplayer: MonoBehaviour
 
     public void Show(Vector3 center, float radius)
     {
+        // Before Start runs there is no cached transform, so the values are stored for Start
+        // to apply.
+        if (m_transform == null)
+        {
+            m_toShowPos = center;
+            m_toShowRadius = radius;
+        }
+        else
+        {
+            _set(center, radius);
+        }
+
         if (gameObject.activeSelf)
         {
-            if (m_transform == null)
-            {
-                m_toShowPos = center;
-                m_toShowRadius = radius;
-            }
-            else
-            {
-                _set(center, radius);
-            }
-
             m_currPulseTime = 0;
             m_isEnding = false;
 
@@ -111,18 +113,6 @@ public class ShootFromCenterDisplayer: MonoBehaviour
         }
         else
         {
-            // Before Start runs there is no cached transform, so the values are stored for Start
-            // to apply.
-            if (m_transform == null)
-            {
-                m_toShowPos = center;
-                m_toShowRadius = radius;
-            }
-            else
-            {
-                _set(center, radius);
-            }
-            
             gameObject.SetActive(true);
         }
     }
