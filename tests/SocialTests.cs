@@ -24,6 +24,8 @@ public class SocialTests
 		public Friend(GameHarness game)
 		{
 			Client = new GameObject("Friend's client").AddComponent<CClient>();
+			// Another device: this device's scene changes don't reach it.
+			Object.DontDestroyOnLoad(Client);
 			Client.Version = CatapultConstants.VERSION;
 			CConnectParams connect = new CConnectParams(CatapultConstants.GAME_ROOT_CONTEXT, CatapultConstants.IP, CatapultConstants.Ports);
 			connect.AuthUsingRegister(null, CEntityUtil.GeneratePassword());

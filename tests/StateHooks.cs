@@ -40,7 +40,8 @@ static class StateHooks
 
 	/// <summary>
 	/// A screen object as its engine scene would hold it (the scenes aren't written here): T on its own object and each
-	/// component or object field T declares on a child object, filled the same way down to the depth; Awake runs once all are set.
+	/// component or object field T declares, or inherits from the game's own classes, on a child object, filled the same
+	/// way down to the depth; Awake runs once all are set.
 	/// </summary>
 	public static T Screen<T>(int depth = 3) where T : Component
 	{
@@ -55,8 +56,9 @@ static class StateHooks
 		go.SetActive(parent != null);
 		go.transform.SetParent(parent);
 		Component c = go.AddComponent(type);
-		foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
+		foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public))
 		{
+			if (f.DeclaringType != type && f.DeclaringType.Assembly != typeof(Player).Assembly) continue;
 			if (depth == 0 || f.GetValue(c) != null) continue;
 			if (typeof(Component).IsAssignableFrom(f.FieldType)) f.SetValue(c, Make(f.FieldType, depth - 1, go.transform));
 			else if (f.FieldType == typeof(GameObject)) f.SetValue(c, Make(typeof(Transform), 0, go.transform).gameObject);
