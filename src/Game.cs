@@ -528,6 +528,12 @@ public class Game : CEntity
         {
             foreach (GamePlayer player in Players)
             {
+                // A seat that nobody has joined yet holds null.
+                if (player == null)
+                {
+                    continue;
+                }
+
                 // The main player is kept alive and only reset, since it outlives this game.
                 if (!player.IsMainPlayer)
                 {

@@ -194,6 +194,13 @@ public class PlayRulesTests
 		match.IsRejoiningGame = false;
 		match.CurrPlayerIndex = 0;
 		Assert.False(match.ActionQueue.HasAction);
+
+		// A pre-game left while a seat is still empty (the fourth player joined before the third) is released whole.
+		Game waiting = new Game();
+		waiting.AddPlayer(me, 0);
+		waiting.AddPlayer(new GamePlayer { Key = "D" }, 3);
+		waiting.Destroy();
+		Assert.Null(waiting.Players);
 	}
 
 	[Fact]

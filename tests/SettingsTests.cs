@@ -241,6 +241,8 @@ public class SettingsTests
 		TextWriter console = Console.Error;
 		StringWriter errors = new StringWriter();
 		Console.SetError(TextWriter.Synchronized(errors));
+		RuntimePlatform platform = Application.platform;
+		Application.platform = RuntimePlatform.Android;  // whose load event names the platform before the OS string
 		try
 		{
 			using (AnalyticsListener analytics = new AnalyticsListener())
@@ -252,12 +254,14 @@ public class SettingsTests
 				string login = analytics.Find(uid, "golfchall_login");
 				Assert.StartsWith("GET /trackEvent?apiKey=PROD_ANALYTICS_API_KEY&uid=" + uid + "&eventType=golfchall_login&", login);
 				Assert.Contains("&player_type=guest&cp_delta=", login);
+				Assert.Contains("&cp_os_version=android-" + WWW.EscapeURL(SystemInfo.operatingSystem) + "&", analytics.Find(uid, "cp_load"));
 				Assert.Contains("[ERROR] - Gem - No state for scene 'Login' {golfUID: -1, golfNickname: Guest-1,", errors.ToString());
 			}
 		}
 		finally
 		{
 			Console.SetError(console);
+			Application.platform = platform;
 		}
 	}
 }

@@ -175,15 +175,14 @@ namespace ObvoVan
 			else if (Application.platform == RuntimePlatform.Android)
 			{
 				// Only the first word of the platform string is kept and lower-cased, then
-				// followed by "-" and os. os is still null at this point, so the result ends in
-				// "-".
+				// followed by "-" and the raw OS string, which holds the version.
 				if (platform.IndexOf(" ") > -1)
 				{
-					os = platform.Substring(0, platform.IndexOf(" ")).ToLower() + "-" + os;
+					os = platform.Substring(0, platform.IndexOf(" ")).ToLower() + "-" + rawOs;
 				}
 				else
 				{
-					os = platform.ToLower() + "-" + os;
+					os = platform.ToLower() + "-" + rawOs;
 				}
 				
 				if(device != null)

@@ -1,7 +1,10 @@
 using System;
 using UnityEngine;
 
+using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 
 namespace ObvoVan 
@@ -129,6 +132,7 @@ namespace ObvoVan
 			{
 				//  Load the game state
 				BinaryFormatter bf = new BinaryFormatter();
+				bf.Binder = new SavedTypesBinder(typeof(T));
 				file = File.Open(m_persistentDataPath + filename, FileMode.Open);
 				obj = (T)bf.Deserialize(file);
 			}
@@ -152,6 +156,45 @@ namespace ObvoVan
 			}
 
 			return obj;
+		}
+
+		/// <summary>
+		/// Lets the formatter build only the loaded type and the types its fields hold, so a changed file can't
+		/// make it create any other type
+		/// </summary>
+		private class SavedTypesBinder : SerializationBinder
+		{
+			private HashSet<Type> m_types = new HashSet<Type>();
+
+			public SavedTypesBinder(Type type)
+			{
+				_add(type);
+			}
+
+			private void _add(Type type)
+			{
+				if (type == null || !m_types.Add(type))
+				{
+					return;
+				}
+
+				_add(type.BaseType);
+				_add(type.GetElementType());
+				foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+				{
+					_add(field.FieldType);
+				}
+			}
+
+			public override Type BindToType(string assemblyName, string typeName)
+			{
+				Type type = Type.GetType(typeName + ", " + assemblyName);
+				if (type == null || !m_types.Contains(type))
+				{
+					throw new SerializationException("The type '" + typeName + "' isn't one the loaded object holds");
+				}
+				return type;
+			}
 		}
 	}
 }
