@@ -12,7 +12,7 @@ public class MoneyTests
 	static Player Player { get { return GameHarness.Main.Player; } }
 
 	/// <summary>Runs the body on Android, the platform whose store the game sets up.</summary>
-	static void OnAndroid(System.Action body)
+	internal static void OnAndroid(System.Action body)
 	{
 		RuntimePlatform platform = Application.platform;
 		Application.platform = RuntimePlatform.Android;

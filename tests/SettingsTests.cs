@@ -241,27 +241,28 @@ public class SettingsTests
 		TextWriter console = Console.Error;
 		StringWriter errors = new StringWriter();
 		Console.SetError(TextWriter.Synchronized(errors));
-		RuntimePlatform platform = Application.platform;
-		Application.platform = RuntimePlatform.Android;  // whose load event names the platform before the OS string
 		try
 		{
-			using (AnalyticsListener analytics = new AnalyticsListener())
-			using (GameHarness game = new GameHarness())
+			// On Android, whose load event names the platform before the OS string
+			MoneyTests.OnAndroid(() =>
 			{
-				game.LoginToHome();
-				string uid = PlayerSave.Get().TrackingUID;
-				Assert.True(game.RunUntil(() => analytics.Find(uid, "golfchall_login") != null && analytics.Find(uid, "cp_load") != null));
-				string login = analytics.Find(uid, "golfchall_login");
-				Assert.StartsWith("GET /trackEvent?apiKey=PROD_ANALYTICS_API_KEY&uid=" + uid + "&eventType=golfchall_login&", login);
-				Assert.Contains("&player_type=guest&cp_delta=", login);
-				Assert.Contains("&cp_os_version=android-" + WWW.EscapeURL(SystemInfo.operatingSystem) + "&", analytics.Find(uid, "cp_load"));
-				Assert.Contains("[ERROR] - Gem - No state for scene 'Login' {golfUID: -1, golfNickname: Guest-1,", errors.ToString());
-			}
+				using (AnalyticsListener analytics = new AnalyticsListener())
+				using (GameHarness game = new GameHarness())
+				{
+					game.LoginToHome();
+					string uid = PlayerSave.Get().TrackingUID;
+					Assert.True(game.RunUntil(() => analytics.Find(uid, "golfchall_login") != null && analytics.Find(uid, "cp_load") != null));
+					string login = analytics.Find(uid, "golfchall_login");
+					Assert.StartsWith("GET /trackEvent?apiKey=PROD_ANALYTICS_API_KEY&uid=" + uid + "&eventType=golfchall_login&", login);
+					Assert.Contains("&player_type=guest&cp_delta=", login);
+					Assert.Contains("&cp_os_version=android-" + WWW.EscapeURL(SystemInfo.operatingSystem) + "&", analytics.Find(uid, "cp_load"));
+					Assert.Contains("[ERROR] - Gem - No state for scene 'Login' {golfUID: -1, golfNickname: Guest-1,", errors.ToString());
+				}
+			});
 		}
 		finally
 		{
 			Console.SetError(console);
-			Application.platform = platform;
 		}
 	}
 }
